@@ -868,13 +868,17 @@ namespace Cylalor
 		{
 			string uf_SqlStr;
 			uf_SqlStr="insert into SubItemB (ProjectCode,Sproj,ParentCode,ItemCode) "
-				+" select ProjectCode,'' as Sproj,ParentCode,ItemCode from BudItemB "
+				+" select ProjectCode,? as Sproj,ParentCode,ItemCode from BudItemB "
 				+" where ProjectCode='"+prjcode.Trim().Replace("'", "''")+"' " +"\r";
 			uf_SqlStr+="insert into SubItemC (ProjectCode,Sproj,PrintNo,Down,Up,Rate) "
-				+" select ProjectCode,'' as Sproj,PrintNo,Down,Up,Rate from BudItemC "
+				+" select ProjectCode,? as Sproj,PrintNo,Down,Up,Rate from BudItemC "
 				+" where ProjectCode='"+prjcode.Trim().Replace("'", "''")+"' " ;
             ModifyDB chg_Data = new ModifyDB(prjcode, lal_LogData);
-			chg_Data.DBUpd(uf_SqlStr);
+			// The links and bands belong to the sub-project they are copied to.
+			OleDbCommand odrCmd = new OleDbCommand(uf_SqlStr);
+			for (int i = 1; i <= 2; i++)
+				odrCmd.Parameters.Add(new OleDbParameter("?P" + i.ToString(), OleDbType.VarChar)).Value = subcode.Trim();
+			chg_Data.DBCmd(odrCmd);
 			chg_Data = null;
 		}
 		public DataTable ListItem(string WhereStr,string subcode,string prjcode,ArrayList Set_Dec)
@@ -1464,6 +1468,11 @@ namespace Cylalor
 								this.ps_amount =uf_totalAmt.ToString();
 								UpdItem();
 							}
+							break;
+						// Kinds not computed here (U) keep their amount, so that their parents
+						// can be summed.
+						default :
+							dr["CalcOK"]="1";
 							break;
 					}
 				#endregion
