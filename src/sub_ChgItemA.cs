@@ -510,6 +510,9 @@ namespace Cylalor
 				lsub_Ctr.ps_qty="1";				
 				lsub_Ctr.ps_sno="9999";				
 				lsub_Ctr.ps_kind="Z";				
+				// InseItem writes every field: the rest go in empty.
+				lsub_Ctr.ps_itemno=lsub_Ctr.ps_ename=lsub_Ctr.ps_unitname=lsub_Ctr.ps_memo=lsub_Ctr.ps_eunit=lsub_Ctr.ps_share=lsub_Ctr.ps_dsctlock=lsub_Ctr.ps_CylalorCode=lsub_Ctr.ps_Formula="";
+				lsub_Ctr.ps_cost=lsub_Ctr.ps_amount=lsub_Ctr.ps_setdecimal="0";
 				lsub_Ctr.InseItem();				
 				lsub_Ctr=null;
 	
@@ -554,6 +557,7 @@ namespace Cylalor
 
 						ldr_temp2["CalcOK"]="1";
 						break;
+					// F, S and U are left to the passes below, which apply their rate, bands or formula.
 					case "F":
 						ld_qty=PubTools.Str2Double(ldr_temp2["qty"].ToString());
 						ld_cost=PubTools.Str2Double(ldr_temp2["cost"].ToString());
@@ -567,7 +571,7 @@ namespace Cylalor
 						ldr_temp2["chgqty"]=ld_chgqty.ToString();
 						ldr_temp2["chgamount"]=(ld_chgcost*ld_chgqty).ToString();				
 
-						ldr_temp2["CalcOK"]="1";
+						ldr_temp2["CalcOK"]="0";
 						break;
 					case "S":
 						ld_qty=PubTools.Str2Double(ldr_temp2["qty"].ToString());
@@ -582,7 +586,7 @@ namespace Cylalor
 						ldr_temp2["chgqty"]=ld_chgqty.ToString();
 						ldr_temp2["chgamount"]=(ld_chgcost*ld_chgqty).ToString();				
 
-						ldr_temp2["CalcOK"]="1";
+						ldr_temp2["CalcOK"]="0";
 						break;
 					case "U":
 						ld_qty=PubTools.Str2Double(ldr_temp2["qty"].ToString());
@@ -597,7 +601,7 @@ namespace Cylalor
 						ldr_temp2["chgqty"]=ld_chgqty.ToString();
 						ldr_temp2["chgamount"]=(ld_chgcost*ld_chgqty).ToString();				
 
-						ldr_temp2["CalcOK"]="1";
+						ldr_temp2["CalcOK"]="0";
 						break;
 					default:
 						ldr_temp2["CalcOK"]="0";
