@@ -919,7 +919,7 @@ namespace Cylalor
       if (this.ps_acc_amt != null)
       {
         if (this.ps_acc_amt.ToString().Length > 0)
-          mystring = mystring + "ps_acc_amt=" + SqlNumber(this.ps_acc_amt) + ",";
+          mystring = mystring + "acc_amt=" + SqlNumber(this.ps_acc_amt) + ",";
       }
 
       if (mystring.Length > 0)
