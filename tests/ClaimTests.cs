@@ -183,6 +183,24 @@ namespace Cylalor.Tests
         }
 
         [Fact]
+        public void ReTotal2TakesTheChangesLinksAndBandsByIssue()
+        {
+            Contract("AC9");
+            Period("AC9", "1", "2024/04/30").InseItem();
+            new sub_acc(Db.Log()).SetThisPrec("1", "S1", "AC9", 40);
+            Db.Run("insert into SubChgItemB (projectCode, sproj, chgCount, parentCode, itemCode) values ('AC9', 'S1', 1, '0003', '0001')");
+            Db.Run("insert into SubChgItemC (projectCode, sproj, chgCount, printNo, down, up, rate) values ('AC9', 'S1', 1, '0003', 0, 20000, 3)");
+
+            sub_acc acc = new sub_acc(Db.Log());
+            acc.ps_Issue = "1";
+            DataTable dt = acc.ReTotal2(new submfq(Db.Log()).ListItem("", "1", "S1", "AC9"), "1", "S1", "AC9");
+            // 0003 at 3% of 2800 = 84; the change links no items to the fee 0002
+            Assert.Equal(84.0, Line(dt, "0003")["tom_amt"]);
+            Assert.Equal(0.0, Line(dt, "0002")["tom_amt"]);
+            Assert.Equal(2884.0, Line(dt, Total)["tom_amt"]);
+        }
+
+        [Fact]
         public void LineListingsCarryEarlierPeriods()
         {
             TwoPeriods("AC3");
