@@ -12,15 +12,15 @@ namespace Cylalor.Tests
 
         private static void Item(string prj, int sno, string printNo, string kind, double qty, double cost, double rate = 0)
         {
-            Db.Run("insert into SubItemA (projectCode, sProj, sNo, printNo, pubCode, itemNo, levelNo, cName, eName, unitName, eUnit, kind, "
-                + "cost, qty, amount, memo, setDecimal, rate, share, dsctLock, Formula, QtyDec) values (?, 'S1', ?, ?, ?, '', 1, ?, '', 'm', '', ?, ?, ?, ?, '', 2, ?, '0', '0', '', NULL)",
-                prj, sno, printNo, 100 + sno, "Item " + printNo, kind, cost, qty, qty * cost, rate);
+            Db.Run("insert into SubItemA (projectCode, sProj, sNo, printNo, pubCode, itemNo, levelNo, cName, unitName, kind, cost, qty, "
+                + "amount, setDecimal, rate, share, dsctLock, Formula) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
+                prj, "S1", sno, printNo, 100 + sno, "", 1, "Item " + printNo, "m", kind, cost, qty, qty * cost, 2, rate, "0", "0", "");
         }
 
         // A change count's rows as the items with changed figures: (sNo, chgqty, chgcost).
         private static void Change(string prj, int count, string agree, params double[] changes)
         {
-            Db.Run("insert into subChgMain (projectCode, sProj, chgCount, chgAgree) values (?, 'S1', ?, ?)", prj, count, agree);
+            Db.Run("insert into subChgMain (projectCode, sProj, chgCount, chgAgree) values (?, ?, ?, ?)", prj, "S1", count, agree);
             Db.Run("insert into SubChgItemA (chgCount, projectCode, sProj, sNo, printNo, pubCode, itemNo, levelNo, cName, eName, unitName, kind, "
                 + "cost, qty, amount, memo, eUnit, chgQty, chgCost, chgAmount, rate, setDecimal, shareSno, Formula) select ?, projectCode, sProj, sNo, "
                 + "printNo, pubCode, itemNo, levelNo, cName, eName, unitName, kind, cost, qty, amount, memo, eUnit, qty, cost, amount, rate, "
@@ -41,8 +41,8 @@ namespace Cylalor.Tests
             Item(prj, 5, "0003", "B", 1, 100);
             Item(prj, 6, "00030001", "W", 1, 100);
             Item(prj, 7, Total, "Z", 1, 540);
-            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, 'S1', '0002', '00010001')", prj);
-            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, 'S1', '0002', '00010002')", prj);
+            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", prj, "S1", "0002", "00010001");
+            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", prj, "S1", "0002", "00010002");
         }
 
         private static DataRow Row(DataTable dt, string printNo)
@@ -64,14 +64,14 @@ namespace Cylalor.Tests
             Assert.Equal(44.0, Row(rows, "0002")["chgAmount"]);
             Assert.Empty(rows.Select("printNo='0003'"));
             Assert.Equal(584.0, Row(rows, Total)["chgAmount"]);
-            DataRow main = Db.Rows("select preAmt, postAmt from subChgMain where projectCode='CO1' and chgCount=1").Rows[0];
+            DataRow main = Db.Rows("select preAmt, postAmt from subChgMain where projectCode=? and chgCount=?", "CO1", 1).Rows[0];
             Assert.Equal(540.0, main["preAmt"]);
             Assert.Equal(584.0, main["postAmt"]);
 
             // the second change starts from the first one's total: 480 + 48 + 100 = 628
             Change("CO1", 2, "2024/03/01", 2, 12, 20, 3, 6, 40);
             Assert.Equal(1, chg.ReCalcCost1("CO1", "S1", "2"));
-            main = Db.Rows("select preAmt, postAmt from subChgMain where projectCode='CO1' and chgCount=2").Rows[0];
+            main = Db.Rows("select preAmt, postAmt from subChgMain where projectCode=? and chgCount=?", "CO1", 2).Rows[0];
             Assert.Equal(584.0, main["preAmt"]);
             Assert.Equal(628.0, main["postAmt"]);
         }
@@ -85,12 +85,12 @@ namespace Cylalor.Tests
             // two fees that take each other can't be computed
             Item("CO2", 1, "0001", "F", 1, 10, rate: 10);
             Item("CO2", 2, "0002", "F", 1, 10, rate: 10);
-            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values ('CO2', 'S1', '0001', '0002')");
-            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values ('CO2', 'S1', '0002', '0001')");
+            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", "CO2", "S1", "0001", "0002");
+            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", "CO2", "S1", "0002", "0001");
             Change("CO2", 1, "2024/02/01");
             Assert.Equal(-1, chg.ReCalcCost1("CO2", "S1", "1"));
             // the items lacked the total row: it is added to them
-            DataRow total = Db.Rows("select * from SubItemA where projectCode='CO2' and sNo=9999").Rows[0];
+            DataRow total = Db.Rows("select * from SubItemA where projectCode=? and sNo=?", "CO2", 9999).Rows[0];
             Assert.Equal(Total, total["printNo"]);
             Assert.Equal("Z", total["kind"]);
         }
@@ -103,7 +103,7 @@ namespace Cylalor.Tests
             Change("CO3", 2, "2024/03/01", 3, 6, 40);
             // a row that only the second change holds
             Db.Run("insert into SubChgItemA (chgCount, projectCode, sProj, sNo, printNo, kind, cost, qty, amount, chgQty, chgCost, chgAmount) "
-                + "values (2, 'CO3', 'S1', 8, '00010003', 'W', 0, 0, 0, 2, 15, 30)");
+                + "values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)", 2, "CO3", "S1", 8, "00010003", "W", 0, 0, 0, 2, 15, 30);
             Sub_ChgItemA chg = new Sub_ChgItemA(Db.Log());
 
             DataTable second = chg.ListItem("", "CO3", "S1", "2");
@@ -125,11 +125,11 @@ namespace Cylalor.Tests
         public void ListWithResourcesAndDecimals()
         {
             Items("CO4");
-            Db.Run("update SubItemA set QtyDec=4 where projectCode='CO4' and sNo=3");
-            Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cName, cost, costKind, QtyDec) values ('CO4', 102, 'R2', 'Rebar', 18, 'M', 1)");
-            Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cName, cost, costKind) values ('CO4', 103, 'R3', 'Cash', 35, '$')");
+            Db.Run("update SubItemA set QtyDec=? where projectCode=? and sNo=?", 4, "CO4", 3);
+            Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cName, cost, costKind, QtyDec) values (?, ?, ?, ?, ?, ?, ?)", "CO4", 102, "R2", "Rebar", 18, "M", 1);
+            Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cName, cost, costKind) values (?, ?, ?, ?, ?, ?)", "CO4", 103, "R3", "Cash", 35, "$");
             Change("CO4", 1, "2024/02/01");
-            Db.Run("update SubChgItemA set shareSno=2 where projectCode='CO4' and sNo in (3, 4)");
+            Db.Run("update SubChgItemA set shareSno=? where projectCode=? and sNo in (?, ?)", 2, "CO4", 3, 4);
             Sub_ChgItemA chg = new Sub_ChgItemA(Db.Log());
 
             // without a pubDecimal row: 2, 0, 0
@@ -148,7 +148,7 @@ namespace Cylalor.Tests
             Assert.Equal(10.0, fee["rate"]);
             Assert.Equal(2, fee["QtyDec"]);
 
-            Db.Run("insert into pubDecimal (projectCode, itemqty, itemcost, itemamt) values ('CO4', 3, 1, 2)");
+            Db.Run("insert into pubDecimal (projectCode, itemqty, itemcost, itemamt) values (?, ?, ?, ?)", "CO4", 3, 1, 2);
             dt = chg.ListItem2("a.kind='B'", "CO4", "S1", "1");
             Assert.Equal(2, dt.Rows.Count);
             Assert.Equal(3, dt.Rows[0]["QtyDec"]);

@@ -13,8 +13,8 @@ namespace Cylalor.Tests
         private static void Item(string prj, int sno, string printNo, string kind, string unit, double qty, double cost, double rate = 0)
         {
             Db.Run("insert into SubItemA (projectCode, sProj, sNo, printNo, pubCode, itemNo, levelNo, cName, unitName, kind, cost, qty, amount, "
-                + "rate, setDecimal, Formula, AccMode) values (?, 'S1', ?, ?, 0, '', 1, ?, ?, ?, ?, ?, ?, ?, 2, '', '0')",
-                prj, sno, printNo, "Item " + printNo, unit, kind, cost, qty, qty * cost, rate);
+                + "rate, setDecimal, Formula, AccMode) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
+                prj, "S1", sno, printNo, 0, "", 1, "Item " + printNo, unit, kind, cost, qty, qty * cost, rate, 2, "", "0");
         }
 
         // Section 0001 (W 100 m x 50, a lump sum of 2000), fee 0002 at 5% of the first W row, 0003 at
@@ -22,7 +22,7 @@ namespace Cylalor.Tests
         // 1000 recovered at 10% of each claim from 0 to 80% claimed.
         private static void Contract(string prj)
         {
-            Db.Run("insert into pubDecimal (projectCode, itemqty, itemcost, itemamt, analysisqty, analysiscost, analysisamt) values (?, 2, 2, 0, 3, 2, 2)", prj);
+            Db.Run("insert into pubDecimal (projectCode, itemqty, itemcost, itemamt, analysisqty, analysiscost, analysisamt) values (?, ?, ?, ?, ?, ?, ?)", prj, 2, 2, 0, 3, 2, 2);
             Item(prj, 1, "0001", "B", "", 1, 7000);
             Item(prj, 2, "00010001", "W", "m", 100, 50);
             Item(prj, 3, "00010002", "W", "式", 1, 2000);
@@ -31,16 +31,16 @@ namespace Cylalor.Tests
             Item(prj, 6, Total, "Z", "", 1, 7350);
             foreach (string table in new[] { "SubItemB", "budItemB" })
             {
-                Db.Run("insert into " + table + " (projectCode, parentCode, itemCode) values (?, '0002', '00010001')", prj);
-                Db.Run("insert into " + table + " (projectCode, parentCode, itemCode) values (?, '0003', '0001')", prj);
+                Db.Run("insert into " + table + " (projectCode, parentCode, itemCode) values (?, ?, ?)", prj, "0002", "00010001");
+                Db.Run("insert into " + table + " (projectCode, parentCode, itemCode) values (?, ?, ?)", prj, "0003", "0001");
             }
-            Db.Run("update SubItemB set sproj='S1' where projectCode=?", prj);
+            Db.Run("update SubItemB set sproj=? where projectCode=?", "S1", prj);
             foreach (string table in new[] { "SubItemC", "budItemC" })
             {
-                Db.Run("insert into " + table + " (projectCode, printNo, down, up, rate) values (?, '0003', 0, 5000, 2)", prj);
-                Db.Run("insert into " + table + " (projectCode, printNo, down, up, rate) values (?, '0003', 5000, 20000, 1)", prj);
+                Db.Run("insert into " + table + " (projectCode, printNo, down, up, rate) values (?, ?, ?, ?, ?)", prj, "0003", 0, 5000, 2);
+                Db.Run("insert into " + table + " (projectCode, printNo, down, up, rate) values (?, ?, ?, ?, ?)", prj, "0003", 5000, 20000, 1);
             }
-            Db.Run("update SubItemC set sproj='S1' where projectCode=?", prj);
+            Db.Run("update SubItemC set sproj=? where projectCode=?", "S1", prj);
             sub_info info = new sub_info(Db.Log());
             info.ps_ProjectCode = prj;
             info.ps_Sproj = "S1";
@@ -69,15 +69,15 @@ namespace Cylalor.Tests
         // 300 and 0003 100 + 30 = 130: 8430.
         private static void Change(string prj)
         {
-            Db.Run("insert into subChgMain (projectCode, sProj, chgCount, chgAgree, preAmt, postAmt) values (?, 'S1', 1, '2024/05/01', 7350, 8430)", prj);
+            Db.Run("insert into subChgMain (projectCode, sProj, chgCount, chgAgree, preAmt, postAmt) values (?, ?, ?, ?, ?, ?)", prj, "S1", 1, "2024/05/01", 7350, 8430);
             Db.Run("insert into SubChgItemA (chgCount, projectCode, sProj, sNo, printNo, pubCode, cName, unitName, kind, cost, qty, amount, "
-                + "chgQty, chgCost, chgAmount, rate, setDecimal, Formula, AccMode) select 1, projectCode, sProj, sNo, printNo, pubCode, cName, "
-                + "unitName, kind, cost, qty, amount, qty, cost, amount, rate, setDecimal, Formula, AccMode from SubItemA where projectCode=?", prj);
-            Db.Run("update SubChgItemA set chgQty=120, chgAmount=6000 where projectCode=? and sNo=2", prj);
-            Db.Run("update SubChgItemA set chgCost=8000, chgAmount=8000 where projectCode=? and sNo=1", prj);
-            Db.Run("update SubChgItemA set chgCost=300, chgAmount=300 where projectCode=? and sNo=4", prj);
-            Db.Run("update SubChgItemA set chgCost=130, chgAmount=130 where projectCode=? and sNo=5", prj);
-            Db.Run("update SubChgItemA set chgCost=8430, chgAmount=8430 where projectCode=? and sNo=6", prj);
+                + "chgQty, chgCost, chgAmount, rate, setDecimal, Formula, AccMode) select ?, projectCode, sProj, sNo, printNo, pubCode, cName, "
+                + "unitName, kind, cost, qty, amount, qty, cost, amount, rate, setDecimal, Formula, AccMode from SubItemA where projectCode=?", 1, prj);
+            Db.Run("update SubChgItemA set chgQty=?, chgAmount=? where projectCode=? and sNo=?", 120, 6000, prj, 2);
+            Db.Run("update SubChgItemA set chgCost=?, chgAmount=? where projectCode=? and sNo=?", 8000, 8000, prj, 1);
+            Db.Run("update SubChgItemA set chgCost=?, chgAmount=? where projectCode=? and sNo=?", 300, 300, prj, 4);
+            Db.Run("update SubChgItemA set chgCost=?, chgAmount=? where projectCode=? and sNo=?", 130, 130, prj, 5);
+            Db.Run("update SubChgItemA set chgCost=?, chgAmount=? where projectCode=? and sNo=?", 8430, 8430, prj, 6);
         }
 
         private static DataRow Line(DataTable dt, string itemdes)
@@ -112,7 +112,7 @@ namespace Cylalor.Tests
             Assert.Equal("2", acc.Get_MaxQueue("S1", "AC1"));
 
             // one line an item, priced from the items
-            DataTable lines = Db.Rows("select * from submfq where project='AC1' and itemno=1 order by itemdes");
+            DataTable lines = Db.Rows("select * from submfq where project=? and itemno=? order by itemdes", "AC1", 1);
             Assert.Equal(6, lines.Rows.Count);
             Assert.Equal(50.0, Line(lines, "00010001")["itemcost"]);
             Assert.Equal(100.0, Line(lines, "00010001")["itemqty"]);
@@ -121,7 +121,7 @@ namespace Cylalor.Tests
             // a change agreed before the inspection prices the next period
             Change("AC1");
             Assert.Equal(1, Period("AC1", "2", "2024/06/30").InseItem());
-            lines = Db.Rows("select * from submfq where project='AC1' and itemno=2");
+            lines = Db.Rows("select * from submfq where project=? and itemno=?", "AC1", 2);
             Assert.Equal(6, lines.Rows.Count);
             Assert.Equal(1, Line(lines, "00010001")["chgCount"]);
 
@@ -136,16 +136,16 @@ namespace Cylalor.Tests
             Assert.Equal(12.0, second["tax"]);
             Assert.Equal("2024/06/30", second["date_insp"]);
 
-            Db.Run("insert into subacc (project, sproj, queue, this_prec) values ('AC1', 'S1', 9999, 100)");
+            Db.Run("insert into subacc (project, sproj, queue, this_prec) values (?, ?, ?, ?)", "AC1", "S1", 9999, 100);
             Assert.Equal(2, acc.ListItem("", "S1", "AC1").Rows.Count);
             Assert.Equal(9999, acc.ListItem("queue = 9999", "S1", "AC1").Rows[0]["queue"]);
             Assert.Single(acc.ListItem("", "S1", "AC1", "2").Rows);
 
             Assert.Equal(1, acc.DeleItem("2", "S1", "AC1"));
-            Assert.Empty(Db.Rows("select * from submfq where project='AC1' and itemno=2").Rows);
-            Assert.Equal(6, Db.Rows("select * from submfq where project='AC1' and itemno=1").Rows.Count);
+            Assert.Empty(Db.Rows("select * from submfq where project=? and itemno=?", "AC1", 2).Rows);
+            Assert.Equal(6, Db.Rows("select * from submfq where project=? and itemno=?", "AC1", 1).Rows.Count);
             Assert.Equal(2, acc.DeleItemAll("S1", "AC1"));
-            Assert.Empty(Db.Rows("select * from subacc where project='AC1'").Rows);
+            Assert.Empty(Db.Rows("select * from subacc where project=?", "AC1").Rows);
         }
 
         [Fact]
@@ -155,7 +155,7 @@ namespace Cylalor.Tests
 
             // 40%: W 40 m = 2000, lump sum 800, section 2800, fee 5% of 2000 = 100, 0003 2% of
             // 2800 = 56: 2956, 40.22% of 7350. Retention 148, advance 296, real pay 2512.
-            DataTable lines = Db.Rows("select * from submfq where project='AC2' and itemno=1");
+            DataTable lines = Db.Rows("select * from submfq where project=? and itemno=?", "AC2", 1);
             Assert.Equal(40.0, Line(lines, "00010001")["quantity"]);
             Assert.Equal(800.0, Line(lines, "00010002")["tom_amt"]);
             Assert.Equal(0.56, Line(lines, "0003")["quantity"]);
@@ -188,8 +188,8 @@ namespace Cylalor.Tests
             Contract("AC9");
             Period("AC9", "1", "2024/04/30").InseItem();
             new sub_acc(Db.Log()).SetThisPrec("1", "S1", "AC9", 40);
-            Db.Run("insert into SubChgItemB (projectCode, sproj, chgCount, parentCode, itemCode) values ('AC9', 'S1', 1, '0003', '0001')");
-            Db.Run("insert into SubChgItemC (projectCode, sproj, chgCount, printNo, down, up, rate) values ('AC9', 'S1', 1, '0003', 0, 20000, 3)");
+            Db.Run("insert into SubChgItemB (projectCode, sproj, chgCount, parentCode, itemCode) values (?, ?, ?, ?, ?)", "AC9", "S1", 1, "0003", "0001");
+            Db.Run("insert into SubChgItemC (projectCode, sproj, chgCount, printNo, down, up, rate) values (?, ?, ?, ?, ?, ?, ?)", "AC9", "S1", 1, "0003", 0, 20000, 3);
 
             sub_acc acc = new sub_acc(Db.Log());
             acc.ps_Issue = "1";
@@ -220,8 +220,8 @@ namespace Cylalor.Tests
             Assert.Equal("63.33", Line(close, "00010001")["acc_prec"]);
             Assert.Equal(120.0, Line(close, "00010001")["chgqty"]);
 
-            Db.Run("insert into budItemA (projectCode, sNo, printNo, kind, cName) values ('AC3', 2, '00010001', 'W', 'Budget row')");
-            Db.Run("update submfq set FinalFlag='F' where project='AC3' and itemno=2 and sNo=2");
+            Db.Run("insert into budItemA (projectCode, sNo, printNo, kind, cName) values (?, ?, ?, ?, ?)", "AC3", 2, "00010001", "W", "Budget row");
+            Db.Run("update submfq set FinalFlag=? where project=? and itemno=? and sNo=?", "F", "AC3", 2, 2);
             DataTable final = mfq.ListFinalItem("", "2", "S1", "AC3");
             Assert.Equal(7, final.Rows.Count);
             Assert.Single(final.Select("cname='Budget row'"));
@@ -250,7 +250,7 @@ namespace Cylalor.Tests
             change.ps_prjcode = "AC4"; change.ps_subcode = "S1"; change.ps_itemno = "1"; change.ps_itemdes = "0001";
             change.ps_quantity = "2"; change.ps_acc_amt = "20";
             Assert.Equal(1, change.UpdItem());
-            DataRow row = Db.Rows("select * from submfq where project='AC4' and itemno=1").Rows[0];
+            DataRow row = Db.Rows("select * from submfq where project=? and itemno=?", "AC4", 1).Rows[0];
             Assert.Equal(2.0, row["quantity"]);
             Assert.Equal(20.0, row["acc_amt"]);
             Assert.Equal("F", row["FinalFlag"]);
@@ -276,12 +276,12 @@ namespace Cylalor.Tests
             Contract("AC5");
             Period("AC5", "1", "2024/04/30").InseItem();
             new sub_acc(Db.Log()).SetThisPrec("1", "S1", "AC5", 40);
-            Db.Run("update submfq set tom_amt=0 where project='AC5' and itemdes in ('0001', '0002', '0003')");
+            Db.Run("update submfq set tom_amt=? where project=? and itemdes in (?, ?, ?)", 0, "AC5", "0001", "0002", "0003");
 
             sub_acc acc = new sub_acc(Db.Log());
             acc.ReTotal(new submfq(Db.Log()).ListItem("", "1", "S1", "AC5"), "1", "S1", "AC5");
             // 0003 takes the one band holding 2800: 2% = 56; the period's total is 100 + 56
-            DataTable lines = Db.Rows("select * from submfq where project='AC5'");
+            DataTable lines = Db.Rows("select * from submfq where project=?", "AC5");
             Assert.Equal(2800.0, Line(lines, "0001")["tom_amt"]);
             Assert.Equal(100.0, Line(lines, "0002")["tom_amt"]);
             Assert.Equal(56.0, Line(lines, "0003")["tom_amt"]);
@@ -306,13 +306,13 @@ namespace Cylalor.Tests
             Assert.Equal(2512, RealPay("AC6"));
 
             // 40.22% claimed lies outside a range from 50%: no recovery
-            Db.Run("update SubInfo set ALDV_StartRate=50 where projectCode='AC6'");
+            Db.Run("update SubInfo set ALDV_StartRate=? where projectCode=?", 50, "AC6");
             Assert.Equal(2956 - 148, RealPay("AC6"));
 
             // by date: from a start after the inspection none, else 10% up to the advance paid
-            Db.Run("update SubInfo set ALDV_Way='1' where projectCode='AC6'");
+            Db.Run("update SubInfo set ALDV_Way=? where projectCode=?", "1", "AC6");
             Assert.Equal(2956 - 148, RealPay("AC6"));
-            Db.Run("update SubInfo set ALDV_StartDate='2024-04-01 00:00:00', ProjADV=200 where projectCode='AC6'");
+            Db.Run("update SubInfo set ALDV_StartDate=?, ProjADV=? where projectCode=?", "2024-04-01 00:00:00", 200, "AC6");
             Assert.Equal(2956 - 148 - 200, RealPay("AC6"));
 
             // retention and advance as entered, with the period's other figures
@@ -372,7 +372,7 @@ namespace Cylalor.Tests
             DataRow period = Acc("AC8", 1);
             Assert.Equal("2024/07/31", period["date_insp"]);
             Assert.Equal(1234.5, period["acctotal"]);
-            DataTable lines = Db.Rows("select * from submfq where project='AC8' and itemno=1 order by itemdes");
+            DataTable lines = Db.Rows("select * from submfq where project=? and itemno=? order by itemdes", "AC8", 1);
             Assert.Equal(2, lines.Rows.Count);
             Assert.Equal(1000.0, lines.Rows[0]["tom_amt"]);
             Assert.Equal(0.1, lines.Rows[1]["quantity"]);

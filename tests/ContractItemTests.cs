@@ -16,9 +16,9 @@ namespace Cylalor.Tests
             string formula = "", string memo = "", string cylalor = "", string dsctLock = "0")
         {
             Db.Run("insert into budItemA (projectCode, sNo, printNo, pubCode, itemNo, levelNo, cName, eName, unitName, eUnit, kind, "
-                + "cost, qty, amount, memo, setDecimal, mRate, lRate, eRate, rate, share, dsctLock, cylalorCode, Formula) "
-                + "values (?, ?, ?, ?, ?, 1, ?, '', 'm', 'm', ?, ?, ?, ?, ?, 2, 0, 0, 0, ?, '0', ?, ?, ?)",
-                prj, sno, printNo, 100 + sno, "I" + sno, "Item " + printNo, kind, cost, qty, qty * cost, memo, rate, dsctLock, cylalor, formula);
+                + "cost, qty, amount, memo, setDecimal, rate, share, dsctLock, cylalorCode, Formula) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
+                prj, sno, printNo, 100 + sno, "I" + sno, 1, "Item " + printNo, "", "m", "m", kind, cost, qty, qty * cost, memo, 2, rate, "0",
+                dsctLock, cylalor, formula);
         }
 
         private static void Link(string prj, string parent, string item)
@@ -34,7 +34,7 @@ namespace Cylalor.Tests
         // W, L, B, F, S, U and the 32-nines total, copied from the budget with its links and bands.
         private static DataTable Tree(string prj)
         {
-            Db.Run("insert into pubDecimal (projectCode, itemqty, itemcost, itemamt, analysisqty, analysiscost, analysisamt) values (?, 3, 3, 2, 3, 2, 2)", prj);
+            Db.Run("insert into pubDecimal (projectCode, itemqty, itemcost, itemamt, analysisqty, analysiscost, analysisamt) values (?, ?, ?, ?, ?, ?, ?)", prj, 3, 3, 2, 3, 2, 2);
             Bud(prj, 1, "0001", "B", 1, 0);
             Bud(prj, 2, "00010001", "W", 10, 12.345);
             Bud(prj, 3, "00010002", "W", 3, 100, dsctLock: "1");
@@ -100,32 +100,32 @@ namespace Cylalor.Tests
             // an update of a missing item inserts it
             Assert.Equal(1, Item("CT1", "3", "0003", "W", "1", "1").UpdItem());
 
-            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values ('CT1', 'S1', '0001', '0002')");
-            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values ('CT1', 'S1', '0003', '0001')");
-            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values ('CT1', 'S1', '0003', '0002')");
-            Db.Run("insert into SubItemC (projectCode, sproj, printNo) values ('CT1', 'S1', '0001')");
+            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", "CT1", "S1", "0001", "0002");
+            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", "CT1", "S1", "0003", "0001");
+            Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", "CT1", "S1", "0003", "0002");
+            Db.Run("insert into SubItemC (projectCode, sproj, printNo) values (?, ?, ?)", "CT1", "S1", "0001");
             Assert.Equal(4, new sub_Ctr(Db.Log()).DeleItem("0001", "S1", "CT1"));
-            Assert.Equal(1, Db.Rows("select * from SubItemB where projectCode='CT1'").Rows.Count);
+            Assert.Equal(1, Db.Rows("select * from SubItemB where projectCode=?", "CT1").Rows.Count);
             Assert.Equal(2, new sub_Ctr(Db.Log()).ListItem("", "S1", "CT1", null).Rows.Count);
 
-            Db.Run("insert into SubProjMrsA (projectCode, pubCode) values ('CT1', 1)");
+            Db.Run("insert into SubProjMrsA (projectCode, pubCode) values (?, ?)", "CT1", 1);
             Assert.Equal(4, new sub_Ctr(Db.Log()).DeleItemAll("S1", "CT1"));
-            Assert.Empty(Db.Rows("select * from SubItemA where projectCode='CT1'").Rows);
+            Assert.Empty(Db.Rows("select * from SubItemA where projectCode=?", "CT1").Rows);
         }
 
         [Fact]
         public void CopyFromTheBudget()
         {
-            Db.Run("insert into pubDecimal (projectCode, itemqty, itemcost, itemamt, analysisqty, analysiscost, analysisamt) values ('CT2', 1, 2, 0, 3, 2, 2)");
+            Db.Run("insert into pubDecimal (projectCode, itemqty, itemcost, itemamt, analysisqty, analysiscost, analysisamt) values (?, ?, ?, ?, ?, ?, ?)", "CT2", 1, 2, 0, 3, 2, 2);
             Bud("CT2", 1, "0001", "W", 2.25, 10.456, memo: "Steel," + FixedPriceNote, cylalor: "R1");
             Bud("CT2", 2, "0002", "W", 1, 5, memo: FixedPriceNote, cylalor: "R2");
             Bud("CT2", 3, "0003", "W", 1, 5);
-            Db.Run("insert into budProjMrsA (projectCode, pubCode, cylalorCode, cost) values ('CT2', 101, 'R1', 10.456)");
-            Db.Run("insert into budProjMrsA (projectCode, pubCode, cylalorCode, cost) values ('CT2', 102, 'R2', 5)");
-            Db.Run("insert into budProjMrsA (projectCode, pubCode, cylalorCode, cost) values ('CT2', 103, 'R3', 5)");
-            Db.Run("insert into budProjMrsB (projectCode, parentCode, pubCode, cost) values ('CT2', 'R1', 900, 3.5)");
-            Db.Run("insert into budProjMrsB (projectCode, parentCode, pubCode, cost) values ('CT2', 'R3', 901, 1)");
-            Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cost) values ('CT2', 101, 'R1', 99)");
+            Db.Run("insert into budProjMrsA (projectCode, pubCode, cylalorCode, cost) values (?, ?, ?, ?)", "CT2", 101, "R1", 10.456);
+            Db.Run("insert into budProjMrsA (projectCode, pubCode, cylalorCode, cost) values (?, ?, ?, ?)", "CT2", 102, "R2", 5);
+            Db.Run("insert into budProjMrsA (projectCode, pubCode, cylalorCode, cost) values (?, ?, ?, ?)", "CT2", 103, "R3", 5);
+            Db.Run("insert into budProjMrsB (projectCode, parentCode, pubCode, cost) values (?, ?, ?, ?)", "CT2", "R1", 900, 3.5);
+            Db.Run("insert into budProjMrsB (projectCode, parentCode, pubCode, cost) values (?, ?, ?, ?)", "CT2", "R3", 901, 1);
+            Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cost) values (?, ?, ?, ?)", "CT2", 101, "R1", 99);
 
             DataTable sNo = new DataTable();
             sNo.Columns.Add("sno");
@@ -138,7 +138,7 @@ namespace Cylalor.Tests
             Assert.Equal(3, ctr.ps_Max);
             Assert.Equal(4, ctr.ps_CurrentProgress);
 
-            DataTable items = Db.Rows("select * from SubItemA where projectCode='CT2' order by sNo");
+            DataTable items = Db.Rows("select * from SubItemA where projectCode=? order by sNo", "CT2");
             Assert.Equal(2, items.Rows.Count);
             Assert.Equal("S1", items.Rows[0]["sProj"]);
             Assert.Equal("Steel", items.Rows[0]["memo"]);
@@ -148,11 +148,11 @@ namespace Cylalor.Tests
             Assert.Equal(24.0, items.Rows[0]["amount"]);
             Assert.Equal(DBNull.Value, items.Rows[0]["CostDec"]);
 
-            DataTable mrsA = Db.Rows("select pubCode, cost from SubProjMrsA where projectCode='CT2' order by pubCode");
+            DataTable mrsA = Db.Rows("select pubCode, cost from SubProjMrsA where projectCode=? order by pubCode", "CT2");
             Assert.Equal(2, mrsA.Rows.Count);
             Assert.Equal(10.456, mrsA.Rows[0]["cost"]);
             Assert.Equal(102, mrsA.Rows[1]["pubCode"]);
-            DataTable mrsB = Db.Rows("select parentCode, cost from SubProjMrsB where projectCode='CT2'");
+            DataTable mrsB = Db.Rows("select parentCode, cost from SubProjMrsB where projectCode=?", "CT2");
             Assert.Single(mrsB.Rows);
             Assert.Equal("R1", mrsB.Rows[0]["parentCode"]);
         }
@@ -161,8 +161,8 @@ namespace Cylalor.Tests
         public void CopyTakesTheBudgetsLinksAndBands()
         {
             Tree("CT3");
-            Assert.Equal(4, Db.Rows("select * from SubItemB where projectCode='CT3' and sproj='S1'").Rows.Count);
-            Assert.Equal(2, Db.Rows("select * from SubItemC where projectCode='CT3' and sproj='S1'").Rows.Count);
+            Assert.Equal(4, Db.Rows("select * from SubItemB where projectCode=? and sproj=?", "CT3", "S1").Rows.Count);
+            Assert.Equal(2, Db.Rows("select * from SubItemC where projectCode=? and sproj=?", "CT3", "S1").Rows.Count);
         }
 
         [Fact]
@@ -172,26 +172,26 @@ namespace Cylalor.Tests
             Bud("CT4", 2, "0002", "W", 2, 7, cylalor: "R2");
             Item("CT4", "1", "0001", "W", "4", "10").InseItem();
             Item("CT4", "2", "0002", "W", "2", "7").InseItem();
-            Db.Run("update budItemA set cost=12.345 where projectCode='CT4' and sNo=1");
-            Db.Run("update budItemA set cost=8 where projectCode='CT4' and sNo=2");
-            Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cost) values ('CT4', 101, 'R1', 10)");
-            Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cost) values ('CT4', 102, 'R2', 7)");
-            Db.Run("insert into budProjMrsA (projectCode, pubCode, cylalorCode, cost) values ('CT4', 102, 'R2', 8.5)");
-            Db.Run("insert into SubProjMrsB (projectCode, parentCode, pubCode, cost) values ('CT4', 'R2', 900, 1)");
-            Db.Run("insert into budProjMrsB (projectCode, parentCode, pubCode, cost) values ('CT4', 'R2', 900, 1.5)");
+            Db.Run("update budItemA set cost=? where projectCode=? and sNo=?", 12.345, "CT4", 1);
+            Db.Run("update budItemA set cost=? where projectCode=? and sNo=?", 8, "CT4", 2);
+            Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cost) values (?, ?, ?, ?)", "CT4", 101, "R1", 10);
+            Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cost) values (?, ?, ?, ?)", "CT4", 102, "R2", 7);
+            Db.Run("insert into budProjMrsA (projectCode, pubCode, cylalorCode, cost) values (?, ?, ?, ?)", "CT4", 102, "R2", 8.5);
+            Db.Run("insert into SubProjMrsB (projectCode, parentCode, pubCode, cost) values (?, ?, ?, ?)", "CT4", "R2", 900, 1);
+            Db.Run("insert into budProjMrsB (projectCode, parentCode, pubCode, cost) values (?, ?, ?, ?)", "CT4", "R2", 900, 1.5);
 
             Assert.Equal(1, new sub_Ctr(Db.Log()).ReBudCost("S1", "CT4"));
 
             // no pubDecimal row: cost to 2 places, the amount to index 3 (3 places)
-            DataTable items = Db.Rows("select cost, qty, amount from SubItemA where projectCode='CT4' order by sNo");
+            DataTable items = Db.Rows("select cost, qty, amount from SubItemA where projectCode=? order by sNo", "CT4");
             Assert.Equal(12.35, items.Rows[0]["cost"]);
             Assert.Equal(4.0, items.Rows[0]["qty"]);
             Assert.Equal(49.4, items.Rows[0]["amount"]);
             Assert.Equal(16.0, items.Rows[1]["amount"]);
-            DataTable mrs = Db.Rows("select cost from SubProjMrsA where projectCode='CT4' order by pubCode");
+            DataTable mrs = Db.Rows("select cost from SubProjMrsA where projectCode=? order by pubCode", "CT4");
             Assert.Equal(12.35, mrs.Rows[0]["cost"]);
             Assert.Equal(8.5, mrs.Rows[1]["cost"]);
-            Assert.Equal(1.5, Db.Rows("select cost from SubProjMrsB where projectCode='CT4'").Rows[0]["cost"]);
+            Assert.Equal(1.5, Db.Rows("select cost from SubProjMrsB where projectCode=?", "CT4").Rows[0]["cost"]);
         }
 
         [Fact]
@@ -207,7 +207,7 @@ namespace Cylalor.Tests
             Assert.Equal(15.0, Row(dt, "0004")["amount"]);
             Assert.Equal(600.45, new sub_Ctr(Db.Log()).GetAmount(dt), 6);
             // nothing is written
-            Assert.Equal(0.0, Db.Rows("select amount from SubItemA where projectCode='CT5' and printNo=?", Total).Rows[0][0]);
+            Assert.Equal(0.0, Db.Rows("select amount from SubItemA where projectCode=? and printNo=?", "CT5", Total).Rows[0][0]);
         }
 
         [Fact]
@@ -224,7 +224,7 @@ namespace Cylalor.Tests
             Assert.Equal(19.5, Row(dt, "0003")["amount"]);
             // U is not computed here and keeps 20
             Assert.Equal(606.4, new sub_Ctr(Db.Log()).GetAmount("S1", "CT6"), 6);
-            Assert.Equal(42.4, Db.Rows("select amount from SubItemA where projectCode='CT6' and printNo='0002'").Rows[0][0]);
+            Assert.Equal(42.4, Db.Rows("select amount from SubItemA where projectCode=? and printNo=?", "CT6", "0002").Rows[0][0]);
         }
 
         [Fact]
@@ -236,7 +236,7 @@ namespace Cylalor.Tests
             // S: the one band holding 524.45 is 2%: 10.489 -> 10.49
             Assert.Equal(10.49, Row(dt, "0003")["amount"]);
             Assert.Equal(597.29, new sub_Ctr(Db.Log()).GetAmount("S1", "CT7"), 6);
-            Db.Run("update SubItemA set preCost=555 where projectCode='CT7' and printNo=?", Total);
+            Db.Run("update SubItemA set preCost=? where projectCode=? and printNo=?", 555, "CT7", Total);
             Assert.Equal(555, new sub_Ctr(Db.Log()).GetOldAmount("S1", "CT7"));
         }
 
@@ -247,7 +247,7 @@ namespace Cylalor.Tests
             locked.ps_dsctlock = "1";
             locked.InseItem();
             Item(prj, "3", Total, "Z", "1", "0").InseItem();
-            Db.Run("update SubItemA set share=? where projectCode=? and sNo=1", share, prj);
+            Db.Run("update SubItemA set share=? where projectCode=? and sNo=?", share, prj, 1);
             return new sub_Ctr(Db.Log()).ReTotal2(new sub_Ctr(Db.Log()).ListItem("", "S1", prj, null), "S1", prj);
         }
 

@@ -62,19 +62,19 @@ namespace Cylalor.Tests
             Sub("SP4", "S2", "B").InseItem();
             foreach (string sub in new[] { "S1", "S2" })
             {
-                Db.Run("insert into SubItemA (projectCode, sProj, sNo, printNo) values ('SP4', ?, 1, '0001')", sub);
-                Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values ('SP4', ?, '0001', '0002')", sub);
-                Db.Run("insert into SubItemC (projectCode, sproj, printNo) values ('SP4', ?, '0001')", sub);
-                Db.Run("insert into subacc (project, sproj, queue) values ('SP4', ?, 1)", sub);
-                Db.Run("insert into submfq (project, sproj, itemno) values ('SP4', ?, 1)", sub);
+                Db.Run("insert into SubItemA (projectCode, sProj, sNo, printNo) values (?, ?, ?, ?)", "SP4", sub, 1, "0001");
+                Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", "SP4", sub, "0001", "0002");
+                Db.Run("insert into SubItemC (projectCode, sproj, printNo) values (?, ?, ?)", "SP4", sub, "0001");
+                Db.Run("insert into subacc (project, sproj, queue) values (?, ?, ?)", "SP4", sub, 1);
+                Db.Run("insert into submfq (project, sproj, itemno) values (?, ?, ?)", "SP4", sub, 1);
             }
 
             Assert.Equal(6, new subProject(Db.Log()).DeleItem("S1", "SP4"));
 
             foreach (string table in new[] { "subProject", "SubItemA", "SubItemB", "SubItemC" })
-                Assert.Equal("S2", Db.Rows("select sproj from " + table + " where projectCode='SP4'").Rows[0][0]);
+                Assert.Equal("S2", Db.Rows("select sproj from " + table + " where projectCode=?", "SP4").Rows[0][0]);
             foreach (string table in new[] { "subacc", "submfq" })
-                Assert.Equal("S2", Db.Rows("select sproj from " + table + " where project='SP4'").Rows[0][0]);
+                Assert.Equal("S2", Db.Rows("select sproj from " + table + " where project=?", "SP4").Rows[0][0]);
         }
 
         [Fact]
@@ -88,14 +88,14 @@ namespace Cylalor.Tests
             sp.ps_projectNameC = "Tower";
             Assert.Equal(1, sp.LockSproj("S1", "SP5"));
             Assert.Equal(1, sp.ChkLock("S1", "SP5"));
-            DataRow row = Db.Rows("select * from subProject where projectCode='SP5'").Rows[0];
+            DataRow row = Db.Rows("select * from subProject where projectCode=?", "SP5").Rows[0];
             Assert.Equal("M-01", row["mainCode"]);
             Assert.Equal("Tower", row["projectNameC"]);
             Assert.Equal("Frame", row["projdes"]);
 
             // no row yet: inserted already locked
             Assert.Equal(1, sp.LockSproj("S2", "SP5"));
-            row = Db.Rows("select * from subProject where projectCode='SP5' and sproj='S2'").Rows[0];
+            row = Db.Rows("select * from subProject where projectCode=? and sproj=?", "SP5", "S2").Rows[0];
             Assert.Equal("Y", row["flag"]);
             Assert.Equal("Main contract", row["mainCName"]);
 
@@ -111,14 +111,14 @@ namespace Cylalor.Tests
             Assert.False(sp.IsCanUnLockSproj("S1", "SP6"));
             sp.LockSproj("S1", "SP6");
             // the final account (period 9999) does not count
-            Db.Run("insert into subacc (project, sproj, queue) values ('SP6', 'S1', 9999)");
+            Db.Run("insert into subacc (project, sproj, queue) values (?, ?, ?)", "SP6", "S1", 9999);
             Assert.True(sp.IsCanUnLockSproj("S1", "SP6"));
-            Db.Run("insert into subacc (project, sproj, queue) values ('SP6', 'S1', 1)");
+            Db.Run("insert into subacc (project, sproj, queue) values (?, ?, ?)", "SP6", "S1", 1);
             Assert.False(sp.IsCanUnLockSproj("S1", "SP6"));
 
             Sub("SP6", "S2", "Roof").InseItem();
             sp.LockSproj("S2", "SP6");
-            Db.Run("insert into subChgMain (projectCode, sProj, chgCount) values ('SP6', 'S2', 1)");
+            Db.Run("insert into subChgMain (projectCode, sProj, chgCount) values (?, ?, ?)", "SP6", "S2", 1);
             Assert.False(sp.IsCanUnLockSproj("S2", "SP6"));
         }
     }
