@@ -114,13 +114,20 @@ namespace System.Data.OleDb
 
         public object ExecuteScalar()
         {
+            SqliteCommand last = LastStatement();
+            return last == null ? null : last.ExecuteScalar();
+        }
+
+        // Runs the statements before the last one and returns that one.
+        internal SqliteCommand LastStatement()
+        {
             List<SqliteCommand> statements = Statements();
             for (int i = 0; i < statements.Count - 1; i++)
                 statements[i].ExecuteNonQuery();
-            return statements.Count == 0 ? null : statements[statements.Count - 1].ExecuteScalar();
+            return statements.Count == 0 ? null : statements[statements.Count - 1];
         }
 
-        internal List<SqliteCommand> Statements()
+        private List<SqliteCommand> Statements()
         {
             // String literals are set aside first, so that nothing below reads inside them.
             List<string> literals = new List<string>();
@@ -187,10 +194,7 @@ namespace System.Data.OleDb
         // Filled as a data adapter fills: columns stay writable and without key information.
         public int Fill(DataTable dataTable)
         {
-            List<SqliteCommand> statements = command.Statements();
-            for (int i = 0; i < statements.Count - 1; i++)
-                statements[i].ExecuteNonQuery();
-            return new SqliteDataAdapter(statements[statements.Count - 1]).Fill(dataTable);
+            return new SqliteDataAdapter(command.LastStatement()).Fill(dataTable);
         }
     }
 }

@@ -10,13 +10,6 @@ namespace Cylalor.Tests
     {
         private const string Total = "99999999999999999999999999999999";
 
-        private static void Item(string prj, int sno, string printNo, string kind, double qty, double cost, double rate = 0)
-        {
-            Db.Run("insert into SubItemA (projectCode, sProj, sNo, printNo, pubCode, itemNo, levelNo, cName, unitName, kind, cost, qty, "
-                + "amount, setDecimal, rate, share, dsctLock, Formula) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                prj, "S1", sno, printNo, 100 + sno, "", 1, "Item " + printNo, "m", kind, cost, qty, qty * cost, 2, rate, "0", "0", "");
-        }
-
         // A change count's rows as the items with changed figures: (sNo, chgqty, chgcost).
         private static void Change(string prj, int count, string agree, params double[] changes)
         {
@@ -34,13 +27,13 @@ namespace Cylalor.Tests
         // 400 + 40 + 100 = 540.
         private static void Items(string prj)
         {
-            Item(prj, 1, "0001", "B", 1, 400);
-            Item(prj, 2, "00010001", "W", 10, 20);
-            Item(prj, 3, "00010002", "W", 5, 40);
-            Item(prj, 4, "0002", "F", 1, 40, rate: 10);
-            Item(prj, 5, "0003", "B", 1, 100);
-            Item(prj, 6, "00030001", "W", 1, 100);
-            Item(prj, 7, Total, "Z", 1, 540);
+            Db.Item(prj, 1, "0001", "B", "m", 1, 400);
+            Db.Item(prj, 2, "00010001", "W", "m", 10, 20);
+            Db.Item(prj, 3, "00010002", "W", "m", 5, 40);
+            Db.Item(prj, 4, "0002", "F", "m", 1, 40, rate: 10);
+            Db.Item(prj, 5, "0003", "B", "m", 1, 100);
+            Db.Item(prj, 6, "00030001", "W", "m", 1, 100);
+            Db.Item(prj, 7, Total, "Z", "m", 1, 540);
             Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", prj, "S1", "0002", "00010001");
             Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", prj, "S1", "0002", "00010002");
         }
@@ -83,8 +76,8 @@ namespace Cylalor.Tests
             Assert.Equal(0, chg.ReCalcCost1("CO2", "S1", "1"));
 
             // two fees that take each other can't be computed
-            Item("CO2", 1, "0001", "F", 1, 10, rate: 10);
-            Item("CO2", 2, "0002", "F", 1, 10, rate: 10);
+            Db.Item("CO2", 1, "0001", "F", "m", 1, 10, rate: 10);
+            Db.Item("CO2", 2, "0002", "F", "m", 1, 10, rate: 10);
             Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", "CO2", "S1", "0001", "0002");
             Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", "CO2", "S1", "0002", "0001");
             Change("CO2", 1, "2024/02/01");

@@ -10,25 +10,18 @@ namespace Cylalor.Tests
     {
         private const string Total = "99999999999999999999999999999999";
 
-        private static void Item(string prj, int sno, string printNo, string kind, string unit, double qty, double cost, double rate = 0)
-        {
-            Db.Run("insert into SubItemA (projectCode, sProj, sNo, printNo, pubCode, itemNo, levelNo, cName, unitName, kind, cost, qty, amount, "
-                + "rate, setDecimal, Formula, AccMode) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                prj, "S1", sno, printNo, 0, "", 1, "Item " + printNo, unit, kind, cost, qty, qty * cost, rate, 2, "", "0");
-        }
-
         // Section 0001 (W 100 m x 50, a lump sum of 2000), fee 0002 at 5% of the first W row, 0003 at
         // 2% of the section up to 5000 and 1% above: 7000 + 250 + 100 = 7350. Retention 5%, advance
         // 1000 recovered at 10% of each claim from 0 to 80% claimed.
         private static void Contract(string prj)
         {
             Db.Run("insert into pubDecimal (projectCode, itemqty, itemcost, itemamt, analysisqty, analysiscost, analysisamt) values (?, ?, ?, ?, ?, ?, ?)", prj, 2, 2, 0, 3, 2, 2);
-            Item(prj, 1, "0001", "B", "", 1, 7000);
-            Item(prj, 2, "00010001", "W", "m", 100, 50);
-            Item(prj, 3, "00010002", "W", "式", 1, 2000);
-            Item(prj, 4, "0002", "F", "式", 1, 250, rate: 5);
-            Item(prj, 5, "0003", "S", "式", 1, 100);
-            Item(prj, 6, Total, "Z", "", 1, 7350);
+            Db.Item(prj, 1, "0001", "B", "", 1, 7000);
+            Db.Item(prj, 2, "00010001", "W", "m", 100, 50);
+            Db.Item(prj, 3, "00010002", "W", "式", 1, 2000);
+            Db.Item(prj, 4, "0002", "F", "式", 1, 250, rate: 5);
+            Db.Item(prj, 5, "0003", "S", "式", 1, 100);
+            Db.Item(prj, 6, Total, "Z", "", 1, 7350);
             foreach (string table in new[] { "SubItemB", "budItemB" })
             {
                 Db.Run("insert into " + table + " (projectCode, parentCode, itemCode) values (?, ?, ?)", prj, "0002", "00010001");
