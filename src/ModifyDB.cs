@@ -55,9 +55,13 @@ namespace Cylalor
         // The first column of the first row; "" where there is no row, or it is NULL.
         public string DBGetValue(string sql)
         {
+            return DBGetValue(new OleDbCommand(sql));
+        }
+
+        public string DBGetValue(OleDbCommand cmd)
+        {
             try
             {
-                OleDbCommand cmd = new OleDbCommand(sql);
                 using (OleDbConnection conn = Open(cmd))
                 {
                     object value = cmd.ExecuteScalar();
@@ -105,6 +109,15 @@ namespace Cylalor
                 Log(ex);
                 return -1;
             }
+        }
+
+        // The statement with the values bound as text to its "?" markers, in order.
+        public static OleDbCommand Command(string sql, params string[] values)
+        {
+            OleDbCommand cmd = new OleDbCommand(sql);
+            for (int i = 0; i < values.Length; i++)
+                cmd.Parameters.Add(new OleDbParameter("?P" + (i + 1).ToString(), OleDbType.VarChar)).Value = values[i];
+            return cmd;
         }
 
         private OleDbConnection Open(OleDbCommand cmd)

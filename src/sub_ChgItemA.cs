@@ -678,8 +678,8 @@ namespace Cylalor
 						case "Z": 
 							string s_code="";
 							
-							sqlst="select itemcode from "+lss_tableName+"Itemb where projectcode='"+prjcode.Trim()+"' and parentcode='"+s_printno+"'";
-							DataTable lt_temp=lModifyDB.DBList(sqlst);
+							sqlst="select itemcode from "+lss_tableName+"Itemb where projectcode='"+prjcode.Trim()+"' and sproj=? and parentcode='"+s_printno+"'";
+							DataTable lt_temp=lModifyDB.DBList(ModifyDB.Command(sqlst,sProjectCode.Trim()));
 							if(lt_temp.Rows.Count==0)
 							{
 								if(s_printno=="".PadLeft(32,'9'))
@@ -798,16 +798,16 @@ namespace Cylalor
 										}
 									}
 
-									sqlst="update subChgMain set preAmt="+PubTools.Str2Double(sqlst1).ToString()+",postAmt="+PubTools.Str2Double(sqlst2).ToString()+" where projectcode='"+prjcode.Trim()+"' and chgCount="+ChgCount+" ";
-									lModifyDB.DBUpd(sqlst);
+									sqlst="update subChgMain set preAmt="+PubTools.Str2Double(sqlst1).ToString()+",postAmt="+PubTools.Str2Double(sqlst2).ToString()+" where projectcode='"+prjcode.Trim()+"' and chgCount="+ChgCount+" and sProj=? ";
+									lModifyDB.DBCmd(ModifyDB.Command(sqlst,sProjectCode.Trim()));
 								}
 							}
 							break;
 						///計算複價
 						case "F": 
 							string s_code2="";
-							sqlst="select itemcode from "+lss_tableName+"Itemb where projectcode='"+prjcode.Trim()+"' and parentcode='"+s_printno+"'";
-							DataTable lt_temp2=lModifyDB.DBList(sqlst);
+							sqlst="select itemcode from "+lss_tableName+"Itemb where projectcode='"+prjcode.Trim()+"' and sproj=? and parentcode='"+s_printno+"'";
+							DataTable lt_temp2=lModifyDB.DBList(ModifyDB.Command(sqlst,sProjectCode.Trim()));
 							
 							foreach(DataRow tmpdr in lt_temp2.Rows)
 							{
@@ -856,8 +856,8 @@ namespace Cylalor
 						///計算詳單
 						case "S":
 							string s_code3="";
-							sqlst="select itemcode from "+lss_tableName+"Itemb where projectcode='"+prjcode.Trim()+"' and parentcode='"+s_printno+"'";
-							DataTable lt_temp3=lModifyDB.DBList(sqlst);
+							sqlst="select itemcode from "+lss_tableName+"Itemb where projectcode='"+prjcode.Trim()+"' and sproj=? and parentcode='"+s_printno+"'";
+							DataTable lt_temp3=lModifyDB.DBList(ModifyDB.Command(sqlst,sProjectCode.Trim()));
 							
 							foreach(DataRow tmpdr in lt_temp3.Rows)
 							{
@@ -881,8 +881,8 @@ namespace Cylalor
 							if(b_calcOK)
 							{						
 								string 	s_no="";
-								sqlst="select * from "+lss_tableName+"ItemC where projectcode='"+prjcode.Trim()+"' and printno='"+s_printno+"' order by down";
-								DataTable lt_temp4=lModifyDB.DBList(sqlst);
+								sqlst="select * from "+lss_tableName+"ItemC where projectcode='"+prjcode.Trim()+"' and sproj=? and printno='"+s_printno+"' order by down";
+								DataTable lt_temp4=lModifyDB.DBList(ModifyDB.Command(sqlst,sProjectCode.Trim()));
 
 								double f_amt2=f_amt;
 								f_amt=0;
@@ -925,8 +925,8 @@ namespace Cylalor
 						case "U":							
 							string s_code4="";
 							//求出特別項依附的itemcode(項目代號)
-							sqlst="select itemcode from "+lss_tableName+"Itemb where projectcode='"+prjcode.Trim()+"' and parentcode='"+s_printno+"'";
-							DataTable lt_temp5=lModifyDB.DBList(sqlst);
+							sqlst="select itemcode from "+lss_tableName+"Itemb where projectcode='"+prjcode.Trim()+"' and sproj=? and parentcode='"+s_printno+"'";
+							DataTable lt_temp5=lModifyDB.DBList(ModifyDB.Command(sqlst,sProjectCode.Trim()));
 							
 							foreach(DataRow tmpdr in lt_temp5.Rows)
 							{

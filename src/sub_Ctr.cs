@@ -890,14 +890,13 @@ namespace Cylalor
 							+ " Left Join SubProjMrsA c " 
 							+ " on a.ProjectCode = c.ProjectCode and a.pubCode = c.pubCode " 
 							+ " where a.ProjectCode = '"+prjcode.Trim().Replace("'", "''")
-							+ "' " ;
-			// WhereStr is appended as raw SQL. subcode is not part of the filter, so rows from
-			// every sub-budget of the project come back.
+							+ "' and a.sProj = ? " ;
+			// WhereStr is appended as raw SQL.
 			if(WhereStr.Trim().Length > 0)
 				SqlStr=SqlStr+" and "+WhereStr;
             SqlStr += " order by a.printno";
             ModifyDB l_Sql = new ModifyDB(prjcode, lal_LogData);
-            DataTable MyTable = l_Sql.DBList(SqlStr);
+            DataTable MyTable = l_Sql.DBList(ModifyDB.Command(SqlStr, subcode.Trim()));
             l_Sql = null;
 			return MyTable;
 		}

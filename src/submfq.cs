@@ -85,10 +85,10 @@ namespace Cylalor
 
       pubdb = null;
 
-      string lss_mycommand1 = "Select top 1 chgCount from submfq Where project='" + SqlText(prjcode) + "' and itemno=" + ls_que + "";
+      string lss_mycommand1 = "Select top 1 chgCount from submfq Where project='" + SqlText(prjcode) + "' and itemno=" + ls_que + " and sproj=?";
 
       ModifyDB pubdb1 = new ModifyDB(prjcode, lal_LogData);
-      string iitem_no = pubdb1.DBGetValue(lss_mycommand1);
+      string iitem_no = pubdb1.DBGetValue(ModifyDB.Command(lss_mycommand1, subcode.Trim()));
 
       if (iitem_no == "0")
       {
@@ -131,7 +131,7 @@ namespace Cylalor
       {
         // 工項異動部分 chg chgCount ------------------共同
         ModifyDB pubdb2 = pubdb1;
-        DataTable dt_chg = pubdb2.DBList("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + "");
+        DataTable dt_chg = pubdb2.DBList(ModifyDB.Command("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + " and sProj=?", subcode.Trim()));
         DataView mymaster = dt_chg.DefaultView;
         for (int i = 0; i < dt_mytable.Rows.Count; i++)
         {
@@ -262,10 +262,10 @@ namespace Cylalor
       string ls_prj = SqlText(prjcode.Trim());
       string ls_sub = SqlText(subcode.Trim());
       string ls_que = SqlNumber(quecode);
-      string lss_mycommand1 = "Select Max\t(chgCount) as chgCount from submfq Where project='" + SqlText(prjcode) + "' ";
+      string lss_mycommand1 = "Select Max\t(chgCount) as chgCount from submfq Where project='" + SqlText(prjcode) + "' and sproj=? ";
 
       ModifyDB pubdb = new ModifyDB(prjcode, lal_LogData);
-      string iitem_no = pubdb.DBGetValue(lss_mycommand1);
+      string iitem_no = pubdb.DBGetValue(ModifyDB.Command(lss_mycommand1, subcode.Trim()));
 
       string lss_mycommand;
       if (iitem_no == "0")
@@ -312,7 +312,7 @@ namespace Cylalor
       {
         // 工項異動部分 chg chgCount ------------------共同
         ModifyDB pubdb2 = pubdb;
-        DataTable dt_chg = pubdb2.DBList("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + "");
+        DataTable dt_chg = pubdb2.DBList(ModifyDB.Command("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + " and sProj=?", subcode.Trim()));
         DataView mymaster = dt_chg.DefaultView;
         for (int i = 0; i < dt_mytable.Rows.Count; i++)
         {
@@ -416,10 +416,10 @@ namespace Cylalor
       string ls_prj = SqlText(prjcode.Trim());
       string ls_sub = SqlText(subcode.Trim());
       string ls_que = SqlNumber(quecode);
-      string lss_mycommand1 = "Select Max\t(chgCount) as chgCount from submfq Where project='" + SqlText(prjcode) + "' ";
+      string lss_mycommand1 = "Select Max\t(chgCount) as chgCount from submfq Where project='" + SqlText(prjcode) + "' and sproj=? ";
 
       ModifyDB pubdb = new ModifyDB(prjcode, lal_LogData);
-      string iitem_no = pubdb.DBGetValue(lss_mycommand1);
+      string iitem_no = pubdb.DBGetValue(ModifyDB.Command(lss_mycommand1, subcode.Trim()));
 
       string lss_mycommand;
       if (iitem_no == "0")
@@ -467,7 +467,7 @@ namespace Cylalor
       {
         // 工項異動部分 chg chgCount ------------------共同
         ModifyDB pubdb2 = pubdb;
-        DataTable dt_chg = pubdb2.DBList("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + "");
+        DataTable dt_chg = pubdb2.DBList(ModifyDB.Command("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + " and sProj=?", subcode.Trim()));
         DataView mymaster = dt_chg.DefaultView;
         for (int i = 0; i < dt_mytable.Rows.Count; i++)
         {

@@ -70,6 +70,30 @@ namespace Cylalor.Tests
         }
 
         [Fact]
+        public void RecalculationKeepsToItsSubProject()
+        {
+            // W 10 x 100 and 0002 over it by bands, 2% to 10000; both sub-projects hold the link and band
+            Db.Item("CO6", 1, "0001", "W", "m", 10, 100);
+            Db.Item("CO6", 2, "0002", "S", "m", 1, 20);
+            Db.Item("CO6", 3, Total, "Z", "m", 1, 1020);
+            foreach (string sproj in new[] { "S1", "S2" })
+            {
+                Db.Run("insert into SubItemB (projectCode, sproj, parentCode, itemCode) values (?, ?, ?, ?)", "CO6", sproj, "0002", "0001");
+                Db.Run("insert into SubItemC (projectCode, sproj, printNo, down, up, rate) values (?, ?, ?, ?, ?, ?)", "CO6", sproj, "0002", 0, 10000, 2);
+            }
+            Db.Run("insert into subChgMain (projectCode, sProj, chgCount, preAmt, postAmt) values (?, ?, ?, ?, ?)", "CO6", "S2", 1, 5000, 5200);
+            Change("CO6", 1, "2024/02/01", 1, 12, 100);
+            Assert.Equal(1, new Sub_ChgItemA(Db.Log()).ReCalcCost1("CO6", "S1", "1"));
+
+            // 1200 x 2% = 24, once
+            Assert.Equal(24.0, Row(new Sub_ChgItemA(Db.Log()).ListItem("", "CO6", "S1", "1"), "0002")["chgAmount"]);
+            DataTable main = Db.Rows("select sProj, preAmt, postAmt from subChgMain where projectCode=? order by sProj", "CO6");
+            Assert.Equal(1224.0, main.Rows[0]["postAmt"]);
+            Assert.Equal(5000.0, main.Rows[1]["preAmt"]);
+            Assert.Equal(5200.0, main.Rows[1]["postAmt"]);
+        }
+
+        [Fact]
         public void RecalculationWithoutRowsTotalOrEnd()
         {
             Sub_ChgItemA chg = new Sub_ChgItemA(Db.Log());

@@ -196,6 +196,9 @@ namespace Cylalor.Tests
         [Fact]
         public void LineListingsCarryEarlierPeriods()
         {
+            // sub-project S2's change 1 and its period 2 under its change 2 stay out of S1's lists
+            Db.Run("insert into SubChgItemA (chgCount, projectCode, sProj, sNo, chgQty, chgCost) values (?, ?, ?, ?, ?, ?)", 1, "AC3", "S2", 2, 999, 1);
+            Db.Run("insert into submfq (project, sproj, itemno, chgCount) values (?, ?, ?, ?)", "AC3", "S2", 2, 2);
             TwoPeriods("AC3");
             submfq mfq = new submfq(Db.Log());
             DataTable dt = mfq.ListItem("", "2", "S1", "AC3");

@@ -82,6 +82,10 @@ namespace Cylalor.Tests
             Bud("CT1", 1, "0001", "W", 4, 25);
             Assert.Equal(1, Item("CT1", "1", "0001", "W", "5", "20").InseItem());
             Assert.Equal(-2, Item("CT1", "1", "0001", "W", "5", "20").InseItem());
+            // the key is the sub-project's: another one's item 1 goes in and stays out of S1's jobs
+            sub_Ctr other = Item("CT1", "1", "0001", "W", "3", "20");
+            other.ps_subcode = "S2";
+            Assert.Equal(1, other.InseItem());
             Assert.Equal(1, Item("CT1", "2", "0002", "L", "1", "8").InseItem());
 
             sub_Ctr change = new sub_Ctr(Db.Log());
@@ -110,7 +114,7 @@ namespace Cylalor.Tests
 
             Db.Run("insert into SubProjMrsA (projectCode, pubCode) values (?, ?)", "CT1", 1);
             Assert.Equal(4, new sub_Ctr(Db.Log()).DeleItemAll("S1", "CT1"));
-            Assert.Empty(Db.Rows("select * from SubItemA where projectCode=?", "CT1").Rows);
+            Assert.Equal("S2", Db.Rows("select * from SubItemA where projectCode=?", "CT1").Rows[0]["sProj"]);
         }
 
         [Fact]

@@ -53,12 +53,12 @@ namespace Cylalor.Tests
             }
         }
 
-        // A contract item of sub-project S1, its pubCode 100 + sno.
-        public static void Item(string prj, int sno, string printNo, string kind, string unit, double qty, double cost, double rate = 0)
+        // A contract item of sub-project S1 unless another is named, its pubCode 100 + sno.
+        public static void Item(string prj, int sno, string printNo, string kind, string unit, double qty, double cost, double rate = 0, string sproj = "S1")
         {
             Run("insert into SubItemA (projectCode, sProj, sNo, printNo, pubCode, itemNo, levelNo, cName, unitName, kind, cost, qty, amount, "
                 + "rate, setDecimal, share, dsctLock, Formula, AccMode) values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)",
-                prj, "S1", sno, printNo, 100 + sno, "", 1, "Item " + printNo, unit, kind, cost, qty, qty * cost, rate, 2, "0", "0", "", "0");
+                prj, sproj, sno, printNo, 100 + sno, "", 1, "Item " + printNo, unit, kind, cost, qty, qty * cost, rate, 2, "0", "0", "", "0");
         }
 
         public static DataTable Rows(string sql, params object[] values)
