@@ -687,6 +687,7 @@ namespace Cylalor
 					this.ps_mrate = PubTools.Str2Decimal(srcDV[0]["mrate"].ToString()).ToString();
 					this.ps_lrate = PubTools.Str2Decimal(srcDV[0]["lrate"].ToString()).ToString();
 					this.ps_erate = PubTools.Str2Decimal(srcDV[0]["erate"].ToString()).ToString();
+					this.ps_wrate = PubTools.Str2Decimal(srcDV[0]["wrate"].ToString()).ToString();
 					this.ps_rate = PubTools.Str2Decimal(srcDV[0]["rate"].ToString()).ToString();
 					this.ps_Formula = srcDV[0]["Formula"].ToString();
 					this.ps_share = srcDV[0]["share"].ToString();

@@ -418,7 +418,8 @@ namespace Cylalor
 							else
 								dbItemAmt=PubTools.ARound(dbQuantity*dbItemCost,iDecimalAmt);
 							thisRow["tom_amt"]=dbItemAmt;		
-							thisRow["CalcAmt"]="1";
+							// left to the U pass below, which applies the line's formula
+							thisRow["CalcAmt"]="0";
 							break;
 						default:
 							thisRow["CalcAmt"]="0";

@@ -605,7 +605,7 @@ namespace Cylalor
         pubdb = new ModifyDB(ldt_mytable.Rows[0]["project"].ToString().Trim(), lal_LogData);
       string lss_mycommand;
       string lss_check;
-      float lfl_qty;
+      double lfl_qty;
       double lfl_pre;
       double lfl_acc;
       double lfl_itemqty;
@@ -624,7 +624,7 @@ namespace Cylalor
 
         dr_child["pre_qty"] = lss_check;
 
-        lfl_qty = float.Parse(lss_check) + float.Parse(dr_child["quantity"].ToString());
+        lfl_qty = double.Parse(lss_check) + double.Parse(dr_child["quantity"].ToString());
 
         dr_child["acc_qty"] = lfl_qty.ToString();
 
@@ -639,7 +639,7 @@ namespace Cylalor
 
         dr_child["pre_amt"] = lss_check;
 
-        lfl_qty = float.Parse(lss_check) + float.Parse(dr_child["tom_amt"].ToString());
+        lfl_qty = double.Parse(lss_check) + double.Parse(dr_child["tom_amt"].ToString());
 
         dr_child["acc_amt"] = lfl_qty.ToString();
 

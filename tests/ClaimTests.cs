@@ -179,18 +179,23 @@ namespace Cylalor.Tests
         public void ReTotal2TakesTheChangesLinksAndBandsByIssue()
         {
             Contract("AC9");
+            Db.Item("AC9", 7, "0004", "U", "式", 1, 0);
+            Db.Run("update SubItemA set Formula=? where projectCode=? and sNo=?", "[00010001]*0.02", "AC9", 7);
             Period("AC9", "1", "2024/04/30").InseItem();
             new sub_acc(Db.Log()).SetThisPrec("1", "S1", "AC9", 40);
             Db.Run("insert into SubChgItemB (projectCode, sproj, chgCount, parentCode, itemCode) values (?, ?, ?, ?, ?)", "AC9", "S1", 1, "0003", "0001");
+            Db.Run("insert into SubChgItemB (projectCode, sproj, chgCount, parentCode, itemCode) values (?, ?, ?, ?, ?)", "AC9", "S1", 1, "0004", "00010001");
             Db.Run("insert into SubChgItemC (projectCode, sproj, chgCount, printNo, down, up, rate) values (?, ?, ?, ?, ?, ?, ?)", "AC9", "S1", 1, "0003", 0, 20000, 3);
 
             sub_acc acc = new sub_acc(Db.Log());
             acc.ps_Issue = "1";
             DataTable dt = acc.ReTotal2(new submfq(Db.Log()).ListItem("", "1", "S1", "AC9"), "1", "S1", "AC9");
-            // 0003 at 3% of 2800 = 84; the change links no items to the fee 0002
+            // 0003 at 3% of 2800 = 84; the change links no items to the fee 0002; U takes its
+            // formula over the 2000 of 00010001: 40
             Assert.Equal(84.0, Line(dt, "0003")["tom_amt"]);
             Assert.Equal(0.0, Line(dt, "0002")["tom_amt"]);
-            Assert.Equal(2884.0, Line(dt, Total)["tom_amt"]);
+            Assert.Equal(40.0, Line(dt, "0004")["tom_amt"]);
+            Assert.Equal(2924.0, Line(dt, Total)["tom_amt"]);
         }
 
         [Fact]
@@ -222,11 +227,12 @@ namespace Cylalor.Tests
             Assert.Equal(7, final.Rows.Count);
             Assert.Single(final.Select("cname='Budget row'"));
 
-            // RePrec counts from the lines before the period
+            // RePrec counts from the lines before the period, in full: 2000 + 18107591
             w["quantity"] = 50;
-            w["tom_amt"] = 2500;
+            w["tom_amt"] = 18107591;
             mfq.RePrec(dt);
             Assert.Equal(90.0, w["acc_qty"]);
+            Assert.Equal(18109591.0, w["acc_amt"]);
             Assert.Equal("75", w["acc_prec"]);
         }
 

@@ -130,6 +130,7 @@ namespace Cylalor.Tests
             Db.Run("insert into budProjMrsB (projectCode, parentCode, pubCode, cost) values (?, ?, ?, ?)", "CT2", "R1", 900, 3.5);
             Db.Run("insert into budProjMrsB (projectCode, parentCode, pubCode, cost) values (?, ?, ?, ?)", "CT2", "R3", 901, 1);
             Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cost) values (?, ?, ?, ?)", "CT2", 101, "R1", 99);
+            Db.Run("update budItemA set wRate=? where projectCode=? and sNo=?", 2.5, "CT2", 1);
 
             DataTable sNo = new DataTable();
             sNo.Columns.Add("sno");
@@ -138,6 +139,7 @@ namespace Cylalor.Tests
             sNo.Rows.Add("7");
             sub_Ctr ctr = new sub_Ctr(Db.Log());
             ctr.ps_srckind = "SUB";
+            ctr.ps_wrate = "7";
             Assert.Equal(2, ctr.CopyBudItem(sNo, "S1", "CT2"));
             Assert.Equal(3, ctr.ps_Max);
             Assert.Equal(4, ctr.ps_CurrentProgress);
@@ -151,6 +153,9 @@ namespace Cylalor.Tests
             Assert.Equal(2.3, items.Rows[0]["qty"]);
             Assert.Equal(24.0, items.Rows[0]["amount"]);
             Assert.Equal(DBNull.Value, items.Rows[0]["CostDec"]);
+            // the rates are the budget row's
+            Assert.Equal(2.5, items.Rows[0]["wRate"]);
+            Assert.Equal(0.0, items.Rows[1]["wRate"]);
 
             DataTable mrsA = Db.Rows("select pubCode, cost from SubProjMrsA where projectCode=? order by pubCode", "CT2");
             Assert.Equal(2, mrsA.Rows.Count);
