@@ -22,11 +22,10 @@ namespace Cylalor
         // WhereStr is appended as raw SQL after "and".
         public DataTable ListItem(string WhereStr, string prjcode)
         {
-            OleDbCommand cmd = new OleDbCommand("Select * from " + ps_srckind + "ItemA where projectCode=?");
+            string sql = "Select * from " + ps_srckind + "ItemA where projectCode=?";
             if (WhereStr.Trim().Length > 0)
-                cmd.CommandText += " and " + WhereStr;
-            cmd.CommandText += " order by printNo";
-            cmd.Parameters.Add(new OleDbParameter("?P1", OleDbType.VarChar)).Value = prjcode.Trim();
+                sql += " and " + WhereStr;
+            OleDbCommand cmd = ModifyDB.Command(sql + " order by printNo", prjcode.Trim());
             ModifyDB mySQL = new ModifyDB(prjcode, lal_LogData);
             DataTable dt = mySQL.DBList(cmd);
             mySQL = null;

@@ -23,8 +23,7 @@ namespace Cylalor
         /// </summary>
         public ArrayList Get_SetDec(string prjcode)
         {
-            OleDbCommand cmd = new OleDbCommand("Select * from pubDecimal where projectCode=?");
-            cmd.Parameters.Add(new OleDbParameter("?P1", OleDbType.VarChar)).Value = prjcode.Trim().Length == 0 ? "mrsDefault" : prjcode.Trim();
+            OleDbCommand cmd = ModifyDB.Command("Select * from pubDecimal where projectCode=?", prjcode.Trim().Length == 0 ? "mrsDefault" : prjcode.Trim());
             ModifyDB mySQL = new ModifyDB(prjcode, lal_LogData);
             DataTable dt = mySQL.DBList(cmd);
             mySQL = null;

@@ -20,12 +20,10 @@ namespace Cylalor
         // In chgCount order. WhereStr is appended as raw SQL after "and".
         public DataTable ListItem(string WhereStr, string prjcode, string subcode)
         {
-            OleDbCommand cmd = new OleDbCommand("Select * from subChgMain where projectCode=? and sProj=?");
+            string sql = "Select * from subChgMain where projectCode=? and sProj=?";
             if (WhereStr.Trim().Length > 0)
-                cmd.CommandText += " and " + WhereStr;
-            cmd.CommandText += " order by chgCount";
-            cmd.Parameters.Add(new OleDbParameter("?P1", OleDbType.VarChar)).Value = prjcode.Trim();
-            cmd.Parameters.Add(new OleDbParameter("?P2", OleDbType.VarChar)).Value = subcode.Trim();
+                sql += " and " + WhereStr;
+            OleDbCommand cmd = ModifyDB.Command(sql + " order by chgCount", prjcode.Trim(), subcode.Trim());
             ModifyDB mySQL = new ModifyDB(prjcode, lal_LogData);
             DataTable dt = mySQL.DBList(cmd);
             mySQL = null;

@@ -876,10 +876,7 @@ namespace Cylalor
 				+" where ProjectCode='"+prjcode.Trim().Replace("'", "''")+"' " ;
             ModifyDB chg_Data = new ModifyDB(prjcode, lal_LogData);
 			// The links and bands belong to the sub-project they are copied to.
-			OleDbCommand odrCmd = new OleDbCommand(uf_SqlStr);
-			for (int i = 1; i <= 2; i++)
-				odrCmd.Parameters.Add(new OleDbParameter("?P" + i.ToString(), OleDbType.VarChar)).Value = subcode.Trim();
-			chg_Data.DBCmd(odrCmd);
+			chg_Data.DBCmd(ModifyDB.Command(uf_SqlStr, subcode.Trim(), subcode.Trim()));
 			chg_Data = null;
 		}
 		public DataTable ListItem(string WhereStr,string subcode,string prjcode,ArrayList Set_Dec)
