@@ -224,8 +224,8 @@ namespace Cylalor
                             Param2 = new OleDbParameter("?P"+li_SerialNo.ToString().Trim(),OleDbType.DBDate);	//声明一个参数对象且实例化
                             li_SerialNo = li_SerialNo + 1;					//将计数放入?pNo中
                             Param2.Direction=System.Data.ParameterDirection.Input;	//传入参数
-                            // The update passes the date, qty, cost and amount as trimmed strings
-                            // and leaves the conversion to OleDb.
+                            // The update passes the date as a trimmed string and leaves its
+                            // conversion to OleDb. Qty, cost and amount go through Str2Double.
                             Param2.Value=ps_Dudect_Date.Trim();					//将值放入参数中
                             Mycmd.Parameters.Add(Param2);				//将参数对象传入cmd对象中
                         }
@@ -248,7 +248,7 @@ namespace Cylalor
                             Param4 = new OleDbParameter("?P"+li_SerialNo.ToString().Trim(),OleDbType.Double);	//声明一个参数对象且实例化
                             li_SerialNo = li_SerialNo + 1;					//将计数放入?pNo中
                             Param4.Direction=System.Data.ParameterDirection.Input;	//传入参数
-                            Param4.Value=ps_qty.Trim();					//将值放入参数中
+                            Param4.Value=PubTools.Str2Double(ps_qty);					//将值放入参数中
                             Mycmd.Parameters.Add(Param4);				//将参数对象传入cmd对象中
                         }
                         if(ps_cost!=null)
@@ -258,7 +258,7 @@ namespace Cylalor
                             Param5 = new OleDbParameter("?P"+li_SerialNo.ToString().Trim(),OleDbType.Double);	//声明一个参数对象且实例化
                             li_SerialNo = li_SerialNo + 1;					//将计数放入?pNo中
                             Param5.Direction=System.Data.ParameterDirection.Input;	//传入参数
-                            Param5.Value=ps_cost.Trim();					//将值放入参数中
+                            Param5.Value=PubTools.Str2Double(ps_cost);					//将值放入参数中
                             Mycmd.Parameters.Add(Param5);				//将参数对象传入cmd对象中
                         }
                         if(ps_Amount!=null)
@@ -268,7 +268,7 @@ namespace Cylalor
                             Param6 = new OleDbParameter("?P"+li_SerialNo.ToString().Trim(),OleDbType.Double);	//声明一个参数对象且实例化
                             li_SerialNo = li_SerialNo + 1;					//将计数放入?pNo中
                             Param6.Direction=System.Data.ParameterDirection.Input;	//传入参数
-                            Param6.Value=ps_Amount.Trim();					//将值放入参数中
+                            Param6.Value=PubTools.Str2Double(ps_Amount);					//将值放入参数中
                             Mycmd.Parameters.Add(Param6);				//将参数对象传入cmd对象中
                         }
                         if(ps_Unit!=null)
@@ -334,8 +334,8 @@ namespace Cylalor
                             Param2 = new OleDbParameter("?P" + li_SerialNo.ToString().Trim(), OleDbType.DBDate);		//声明一个参数对象且实例化
                             li_SerialNo = li_SerialNo + 1;					//将计数放入?pNo中
                             Param2.Direction = System.Data.ParameterDirection.Input;	//传入参数
-                            // Here the date goes through Str2DateTime and qty and cost through
-                            // Str2Double. Amount is passed as the trimmed string.
+                            // Here the date goes through Str2DateTime and qty, cost and amount
+                            // through Str2Double.
                             Param2.Value = PubTools.Str2DateTime(ps_Dudect_Date.Trim());					//将值放入参数中
                             Mycmd.Parameters.Add(Param2);				//将参数对象传入cmd对象中
                         }
@@ -380,7 +380,7 @@ namespace Cylalor
                             Param6 = new OleDbParameter("?P" + li_SerialNo.ToString().Trim(), OleDbType.Double);		//声明一个参数对象且实例化
                             li_SerialNo = li_SerialNo + 1;					//将计数放入?pNo中
                             Param6.Direction = System.Data.ParameterDirection.Input;	//传入参数
-                            Param6.Value = ps_Amount.Trim();					//将值放入参数中
+                            Param6.Value = PubTools.Str2Double(ps_Amount);					//将值放入参数中
                             Mycmd.Parameters.Add(Param6);				//将参数对象传入cmd对象中
                         }
                         // This block and the next three always run, because the guard above

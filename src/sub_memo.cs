@@ -98,7 +98,7 @@ namespace Cylalor
                 if (ps_cmp_no != null)
                 {
                     ls_col += "cmp_no,";
-                    ls_val += "'" + "" + "',";
+                    ls_val += "'" + EscapeSql(ps_cmp_no.Trim()) + "',";
                 }
                 if (ps_prjcode != null)
                 {

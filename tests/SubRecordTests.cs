@@ -18,11 +18,13 @@ namespace Cylalor.Tests
             memo.ps_PFOJ_UPR1 = "12.5";
             memo.ps_PFOJ_UPR2 = "";
             memo.ps_DATE_UPR1 = "2024/05/01";
+            memo.ps_cmp_no = "C1";
             Assert.Equal(1, memo.InseItem());
             Assert.Equal(-2, memo.InseItem());
 
             DataRow row = memo.ListItem("", "S1", "SR1").Rows[0];
             Assert.Equal("O'Hara", row["factory_id"]);
+            Assert.Equal("C1", row["cmp_no"]);
             Assert.Equal(12.5, row["PFOJ_UPR1"]);
             Assert.Equal(0.0, row["PFOJ_UPR2"]);
             Assert.Equal("2024/05/01", row["DATE_UPR1"]);
@@ -164,12 +166,14 @@ namespace Cylalor.Tests
             DataTable dt = d.ListItem("", "S1", "SR5", "1");
             dt.AcceptChanges();
             dt.Rows[0]["desc"] = "Changed";
+            dt.Rows[0]["Amount"] = DBNull.Value;
             dt.Rows[1]["Amount"] = 999;
             dt.Rows[1].AcceptChanges();
             DataRow added = dt.NewRow();
             added.ItemArray = dt.Rows[2].ItemArray;
             added["ListNo"] = 4;
             added["desc"] = "New";
+            added["Amount"] = DBNull.Value;
             dt.Rows.Add(added);
             Assert.Equal(1, d.UpdateData(dt));
 
@@ -177,6 +181,9 @@ namespace Cylalor.Tests
             Assert.Equal(new object[] { "Changed", "Old 2", "Old 3", "New" },
                 new[] { saved.Rows[0]["desc"], saved.Rows[1]["desc"], saved.Rows[2]["desc"], saved.Rows[3]["desc"] });
             Assert.Equal(300.0, saved.Rows[1]["Amount"]);
+            // an empty amount is saved as 0
+            Assert.Equal(0.0, saved.Rows[0]["Amount"]);
+            Assert.Equal(0.0, saved.Rows[3]["Amount"]);
 
             saved.Rows.RemoveAt(3);
             saved.Rows.RemoveAt(0);
