@@ -368,6 +368,7 @@ namespace Cylalor
                 myParm.Value = ps_subcode.Trim();
                 myCommand.Parameters.Add(myParm);
 
+                // Binds to cmp_no=? in the WHERE clause: the empty cmp_no that InseItem writes.
                 myParm = new OleDbParameter("?P" + insNum.ToString().Trim(),OleDbType.VarChar);
                 insNum = insNum + 1;
                 myParm.Direction = ParameterDirection.Input;
@@ -375,7 +376,7 @@ namespace Cylalor
                 myCommand.Parameters.Add(myParm);
 
                 // Substring drops the trailing comma from the SET list.
-                selStr = "Update subProject set " + insFld.Substring(0 , insFld.Length-1) + " where projectCode=? and sproj=? ";
+                selStr = "Update subProject set " + insFld.Substring(0 , insFld.Length-1) + " where projectCode=? and sproj=? and cmp_no=? ";
 
                 myCommand.CommandText = selStr;
                 rtn = mySQL.DBCmd(myCommand);
