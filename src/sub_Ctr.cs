@@ -406,7 +406,7 @@ namespace Cylalor
 				if(ps_cname!=null)
 				{
 					ls_UpdStr+="cname=?,";
-					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.VarChar);
+					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.VarWChar);
 					odrParams[i-1].Direction = ParameterDirection.Input;
 					odrParams[i-1].Value = ps_cname.Trim();
 					odrCmd.Parameters.Add(odrParams[i-1]);
@@ -424,7 +424,7 @@ namespace Cylalor
 				if(ps_unitname!=null)
 				{
 					ls_UpdStr+="unitname=?,";
-					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.VarChar);
+					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.VarWChar);
 					odrParams[i-1].Direction = ParameterDirection.Input;
 					odrParams[i-1].Value = ps_unitname.Trim();
 					odrCmd.Parameters.Add(odrParams[i-1]);
@@ -469,7 +469,7 @@ namespace Cylalor
 				if(ps_memo!=null)
 				{
 					ls_UpdStr+="memo=?,";
-					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.VarChar);
+					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.VarWChar);
 					odrParams[i-1].Direction = ParameterDirection.Input;
 					odrParams[i-1].Value = ps_memo.Trim();
 					odrCmd.Parameters.Add(odrParams[i-1]);
@@ -556,9 +556,35 @@ namespace Cylalor
 					odrCmd.Parameters.Add(odrParams[i-1]);
 					i+=1;
 				}
+				if(ps_CostDec!=null)
+				{
+					ls_UpdStr+="CostDec=?,";
+					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.Integer);
+					odrParams[i-1].Direction = ParameterDirection.Input;
+					odrParams[i-1].Value = PubTools.Str2Int(ps_CostDec);
+					odrCmd.Parameters.Add(odrParams[i-1]);
+					i+=1;
+				}
+				if(ps_AmtDec!=null)
+				{
+					ls_UpdStr+="AmtDec=?,";
+					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.Integer);
+					odrParams[i-1].Direction = ParameterDirection.Input;
+					odrParams[i-1].Value = PubTools.Str2Int(ps_AmtDec);
+					odrCmd.Parameters.Add(odrParams[i-1]);
+					i+=1;
+				}
+				if(ps_Formula!=null)
+				{
+					ls_UpdStr+="Formula=?,";
+					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.VarChar);
+					odrParams[i-1].Direction = ParameterDirection.Input;
+					odrParams[i-1].Value = ps_Formula.Trim();
+					odrCmd.Parameters.Add(odrParams[i-1]);
+					i+=1;
+				}
 				// These values fill the positional WHERE markers, so ps_prjcode, ps_subcode and
-				// ps_sno must not be null. CostDec, AmtDec and Formula are added after them and
-				// would bind to the wrong markers if set.
+				// ps_sno must not be null.
 				if(ps_prjcode!=null)
 				{
 					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.VarChar);
@@ -580,30 +606,6 @@ namespace Cylalor
 					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.Integer);
 					odrParams[i-1].Direction = ParameterDirection.Input;
 					odrParams[i-1].Value = PubTools.Str2Int(ps_sno);
-					odrCmd.Parameters.Add(odrParams[i-1]);
-					i+=1;
-				}
-				if(ps_CostDec!=null)
-				{
-					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.Integer);
-					odrParams[i-1].Direction = ParameterDirection.Input;
-					odrParams[i-1].Value = PubTools.Str2Int(ps_CostDec);
-					odrCmd.Parameters.Add(odrParams[i-1]);
-					i+=1;
-				}
-				if(ps_AmtDec!=null)
-				{
-					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.Integer);
-					odrParams[i-1].Direction = ParameterDirection.Input;
-					odrParams[i-1].Value = PubTools.Str2Int(ps_AmtDec);
-					odrCmd.Parameters.Add(odrParams[i-1]);
-					i+=1;
-				}
-				if(ps_Formula!=null)
-				{
-					odrParams[i-1] = new OleDbParameter("?P" + i.ToString().Trim(), OleDbType.VarChar);
-					odrParams[i-1].Direction = ParameterDirection.Input;
-					odrParams[i-1].Value = ps_Formula.Trim();
 					odrCmd.Parameters.Add(odrParams[i-1]);
 					i+=1;
 				}
@@ -779,8 +781,7 @@ namespace Cylalor
                     // Amount = refreshed cost × the sub-budget's own quantity. Example: cost 12.5
                     // × qty 40 = 500, rounded to rs_SetDec[3] places.
                     this.ps_amount = PubTools.ARound(PubTools.Str2Double(this.ps_cost) * PubTools.Str2Double(this.ps_qty), PubTools.Str2Int(rs_SetDec[3].ToString())).ToString();
-                    // UpdCnt keeps only the result of the last update, not a running total.
-                    UpdCnt = this.UpdItem();
+                    UpdCnt += this.UpdItem();
                     if (budDV[fIdx]["cylalorCode"].ToString().Trim().Length > 0)
                     {
                         l_MrsBaseA.ps_cylalorCode = budDV[fIdx]["cylalorCode"].ToString().Trim();
@@ -1796,8 +1797,8 @@ namespace Cylalor
 			{
 				// Scales the unlocked costs by the ratio of target to current total, then
 				// recomputes. Example: target 900000 against current 1000000 gives ×0.9. A current
-				// total of 0 makes the ratio infinite.
-				double Percent = New_Cost / Amount;
+				// total of 0 leaves the costs as they are, and the gap goes to the balancing below.
+				double Percent = Amount == 0 ? 1 : New_Cost / Amount;
 				ldt_mytable=ReSetRate(ldt_mytable,subcode,prjcode,Percent);
 				Amount = this.GetAmount(ldt_mytable);
 				TryCalTimes++;
@@ -1814,8 +1815,8 @@ namespace Cylalor
 			{
 				osset = New_Cost - Amount;
 				bool ShareErrFlag=true;
-				// Any remaining gap is loaded onto rows with Share "1" by changing their unit
-				// cost. Each such row absorbs the full gap, and a Qty of 0 divides by zero.
+				// Any remaining gap is loaded onto the first row with Share "1" by changing its unit
+				// cost. A Qty of 0 divides by zero.
 				foreach(DataRow dr in ldt_mytable.Rows)
 				{
 					if(dr["Share"].ToString()=="1")
@@ -1824,6 +1825,7 @@ namespace Cylalor
 						double m_amount = PubTools.Str2Double(dr["Amount"].ToString()) + osset;
 						dr["Cost"] = PubTools.ARound(m_amount/m_qty,2);
 						ShareErrFlag=false;
+						break;
 					}
 				}
 				// 若無合併者時,需加入差額項目

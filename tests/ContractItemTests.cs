@@ -90,6 +90,7 @@ namespace Cylalor.Tests
 
             sub_Ctr change = new sub_Ctr(Db.Log());
             change.ps_prjcode = "CT1"; change.ps_subcode = "S1"; change.ps_sno = "1"; change.ps_qty = "6";
+            change.ps_CostDec = "3"; change.ps_Formula = "[0002]*2";
             Assert.Equal(1, change.UpdItem());
             DataTable dt = new sub_Ctr(Db.Log()).ListItem("", "S1", "CT1", null);
             Assert.Equal(2, dt.Rows.Count);
@@ -97,6 +98,8 @@ namespace Cylalor.Tests
             Assert.Equal(6.0, first["qty"]);
             Assert.Equal(20.0, first["cost"]);
             Assert.Equal("Item 1", first["cname"]);
+            Assert.Equal(3, first["CostDec"]);
+            Assert.Equal("[0002]*2", first["Formula"]);
             Assert.Equal(4.0, first["BudQty"]);
             Assert.Equal(25.0, first["BudCost"]);
             Assert.Equal(100.0, first["BudAmount"]);
@@ -189,7 +192,8 @@ namespace Cylalor.Tests
             Db.Run("insert into SubProjMrsB (projectCode, parentCode, pubCode, cost) values (?, ?, ?, ?)", "CT4", "R2", 900, 1);
             Db.Run("insert into budProjMrsB (projectCode, parentCode, pubCode, cost) values (?, ?, ?, ?)", "CT4", "R2", 900, 1.5);
 
-            Assert.Equal(1, new sub_Ctr(Db.Log()).ReBudCost("S1", "CT4"));
+            // both items are updated
+            Assert.Equal(2, new sub_Ctr(Db.Log()).ReBudCost("S1", "CT4"));
 
             // no pubDecimal row: cost to 2 places, the amount to index 3 (3 places)
             DataTable items = Db.Rows("select cost, qty, amount from SubItemA where projectCode=? order by sNo", "CT4");
@@ -283,6 +287,13 @@ namespace Cylalor.Tests
             dt = ctr.ReSetAmount(Pair("CT10", "1"), "S1", "CT10", 900);
             Assert.Equal(40.0, Row(dt, "0001")["cost"]);
             Assert.Empty(dt.Select("printNo='9998'"));
+            Assert.Equal(900.0, ctr.GetAmount(dt));
+
+            // with two share rows the first takes the 90 and the second keeps its price
+            DataTable two = Pair("CT11", "1");
+            Row(two, "0002")["share"] = "1";
+            dt = ctr.ReSetAmount(two, "S1", "CT11", 900);
+            Assert.Equal(100.0, Row(dt, "0002")["cost"]);
             Assert.Equal(900.0, ctr.GetAmount(dt));
         }
     }
