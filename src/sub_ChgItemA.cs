@@ -43,7 +43,7 @@ namespace Cylalor
 			DataTable ldt_temp=lModifyDB.DBList(lssql);
 			DataView ldv_dt=ldt_temp.DefaultView;
 			ldv_dt.Sort="sNo";
-            lssql = "Select * from " + lss_tableName + "ChgItemA where projectcode = '" + ProjectCode.Trim() + "' and ChgCount <= " + ChgCount + " and Sproj = '" + sProjectCode.Trim() + "' ";
+            lssql = "Select * from " + lss_tableName + "ChgItemA where projectcode = '" + ProjectCode.Trim() + "' and ChgCount <= " + ChgCount + " and Sproj = '" + sProjectCode.Trim() + "' order by ChgCount";
 			DataTable ldt_temp2=lModifyDB.DBList(lssql);
 			foreach(DataRow tmprow in ldt_temp2.Rows)
 			{
@@ -133,8 +133,10 @@ namespace Cylalor
 			else if(this.ps_srckind.ToUpper()=="SUB")
 				lssql += " SubItemA a left outer join SubProjMrsA b  on a.pubcode=b.pubcode and a.projectcode=b.projectcode ";
 			else if(this.ps_srckind.ToUpper()=="SUBCHG")
-				lssql += " SubChgItemA a left outer join SubChgProjMrsA b  on a.pubcode=b.pubcode and a.projectcode=b.projectcode  and a.chgCount=b.ChgCount and a.chgCount=" + ChgCount + " ";
+				lssql += " SubChgItemA a left outer join SubChgProjMrsA b  on a.pubcode=b.pubcode and a.projectcode=b.projectcode  and a.chgCount=b.ChgCount ";
 			lssql=lssql+" where a.projectCode='"+prjcode.Trim()+"'";
+			if(this.ps_srckind.ToUpper()=="SUBCHG")
+				lssql=lssql+" and a.chgCount=" + ChgCount;
 
 			if(WhereStr.Trim().Length>0)
 			{
@@ -642,6 +644,8 @@ namespace Cylalor
 					/// 計算大項
 					/// </summary>
 						case "B":
+							// Here and below, a row with a changed quantity or price counts at its
+							// changed amount, even when that is 0; a row with neither at its amount.
 							foreach(DataRow TmpRow in ldt_temp.Rows)
 							{	
 								string tmp_prtno=TmpRow["printno"].ToString().Trim();
@@ -650,7 +654,7 @@ namespace Cylalor
 								if(s_printno.Length<tmp_prtno.Length && s_printno==tmp_prtno.Substring(0,s_printno.Length))									
 									if(Kind!="B" && Kind!="Z")									
 										if(TmpRow["CalcOK"].ToString()=="1")
-											if(PubTools.Str2Double(TmpRow["chgamount"].ToString())!=0)
+											if(PubTools.Str2Double(TmpRow["chgqty"].ToString())!=0 || PubTools.Str2Double(TmpRow["chgcost"].ToString())!=0)
 												f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(TmpRow["chgamount"].ToString()),3);									
 											else
 												f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(TmpRow["amount"].ToString()),3);									
@@ -691,7 +695,7 @@ namespace Cylalor
 
 										if(tmp_prtno.Length==4 && Kind!="Z")
 											if(TmpRow["CalcOK"].ToString()=="1")
-												if(PubTools.Str2Double(TmpRow["chgamount"].ToString())!=0)
+												if(PubTools.Str2Double(TmpRow["chgqty"].ToString())!=0 || PubTools.Str2Double(TmpRow["chgcost"].ToString())!=0)
 													f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(TmpRow["chgamount"].ToString()),3);									
 												else
 													f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(TmpRow["amount"].ToString()),3);									
@@ -712,7 +716,7 @@ namespace Cylalor
 										if(s_printno.Length==tmp_prtno.Length && tmp_prtno.Substring(0,s_printno.Length-4)==s_printno.Substring(0,s_printno.Length-4)) //同類                 
 											if(Kind!="Z")									
 												if(TmpRow["CalcOK"].ToString()=="1")
-													if(PubTools.Str2Double(TmpRow["chgamount"].ToString())!=0)
+													if(PubTools.Str2Double(TmpRow["chgqty"].ToString())!=0 || PubTools.Str2Double(TmpRow["chgcost"].ToString())!=0)
 														f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(TmpRow["chgamount"].ToString()),3);									
 													else
 														f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(TmpRow["amount"].ToString()),3);									
@@ -733,7 +737,7 @@ namespace Cylalor
 									if(i_index>-1)
 									{
 										if(ldv_temp[i_index]["CalcOK"].ToString()=="1")
-											if(PubTools.Str2Double(ldv_temp[i_index]["chgamount"].ToString())!=0)
+											if(PubTools.Str2Double(ldv_temp[i_index]["chgqty"].ToString())!=0 || PubTools.Str2Double(ldv_temp[i_index]["chgcost"].ToString())!=0)
 												f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(ldv_temp[i_index]["chgamount"].ToString()),3);									
 											else
 												f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(ldv_temp[i_index]["amount"].ToString()),3);									
@@ -816,7 +820,7 @@ namespace Cylalor
 								if(i_index>-1)
 								{
 									if(ldv_temp[i_index]["CalcOK"].ToString()=="1")
-										if(PubTools.Str2Double(ldv_temp[i_index]["chgamount"].ToString())!=0)
+										if(PubTools.Str2Double(ldv_temp[i_index]["chgqty"].ToString())!=0 || PubTools.Str2Double(ldv_temp[i_index]["chgcost"].ToString())!=0)
 											f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(ldv_temp[i_index]["chgamount"].ToString()),3);									
 										else
 											f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(ldv_temp[i_index]["amount"].ToString()),3);									
@@ -866,7 +870,7 @@ namespace Cylalor
 								if(i_index>-1)
 								{
 									if(ldv_temp[i_index]["CalcOK"].ToString()=="1")
-										if(PubTools.Str2Double(ldv_temp[i_index]["chgamount"].ToString())!=0)
+										if(PubTools.Str2Double(ldv_temp[i_index]["chgqty"].ToString())!=0 || PubTools.Str2Double(ldv_temp[i_index]["chgcost"].ToString())!=0)
 											f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(ldv_temp[i_index]["chgamount"].ToString()),3);									
 										else
 											f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(ldv_temp[i_index]["amount"].ToString()),3);									
@@ -935,7 +939,7 @@ namespace Cylalor
 								if(i_index>-1)
 								{
 									if(ldv_temp[i_index]["CalcOK"].ToString()=="1")
-										if(PubTools.Str2Double(ldv_temp[i_index]["chgamount"].ToString())!=0)
+										if(PubTools.Str2Double(ldv_temp[i_index]["chgqty"].ToString())!=0 || PubTools.Str2Double(ldv_temp[i_index]["chgcost"].ToString())!=0)
 											f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(ldv_temp[i_index]["chgamount"].ToString()),3);									
 										else
 											f_amt=f_amt+PubTools.ARound(PubTools.Str2Double(ldv_temp[i_index]["amount"].ToString()),3);									

@@ -67,6 +67,11 @@ namespace Cylalor.Tests
             main = Db.Rows("select preAmt, postAmt from subChgMain where projectCode=? and chgCount=?", "CO1", 2).Rows[0];
             Assert.Equal(584.0, main["preAmt"]);
             Assert.Equal(628.0, main["postAmt"]);
+
+            // an item whose quantity goes to 0 counts 0: 200 + 0, fee 20, 0003 100
+            Change("CO1", 3, "2024/04/01", 3, 0, 40);
+            Assert.Equal(1, chg.ReCalcCost1("CO1", "S1", "3"));
+            Assert.Equal(320.0, Db.Rows("select postAmt from subChgMain where projectCode=? and chgCount=?", "CO1", 3).Rows[0][0]);
         }
 
         [Fact]
@@ -171,8 +176,10 @@ namespace Cylalor.Tests
             Assert.Equal(3, dt.Rows[0]["QtyDec"]);
             Assert.Equal(2, dt.Rows[0]["AmtDec"]);
 
+            // the rows of the change asked for, not of every change
+            Change("CO4", 2, "2024/03/01");
             chg.ps_srckind = "SUBCHG";
-            dt = chg.ListItem2("a.chgCount=1", "CO4", "S1", "1");
+            dt = chg.ListItem2("", "CO4", "S1", "1");
             Assert.Equal(7, dt.Rows.Count);
             Assert.Equal("S1", dt.Rows[0]["sproj"]);
         }
