@@ -357,9 +357,9 @@ namespace Cylalor
 					switch (thisRow["kind"].ToString().Trim().ToUpper()) 
 					{
 						case "W" : // 工項
-							if (dbQuantity==1 && strItemUnit=="式")							
+							if (dbQuantity==1 && strItemUnit=="式" && PubTools.Str2Double(thisRow["Tom_Amt"].ToString())!=0)
 								dbItemAmt=PubTools.ARound(PubTools.Str2Double(thisRow["Tom_Amt"].ToString()), iDecimalAmt);
-							if (dbQuantity==1 && PubTools.Str2Double(thisRow["Tom_Amt"].ToString())==0)
+							else if (dbQuantity==1 && PubTools.Str2Double(thisRow["Tom_Amt"].ToString())==0)
 								dbItemAmt=dbItemCost;
 							else if (dbItemCost==0)
 								dbItemAmt=0;

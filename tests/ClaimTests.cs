@@ -196,6 +196,12 @@ namespace Cylalor.Tests
             Assert.Equal(0.0, Line(dt, "0002")["tom_amt"]);
             Assert.Equal(40.0, Line(dt, "0004")["tom_amt"]);
             Assert.Equal(2924.0, Line(dt, Total)["tom_amt"]);
+
+            // a lump sum claimed whole at an amount of its own keeps that amount
+            DataTable lump = new submfq(Db.Log()).ListItem("", "1", "S1", "AC9");
+            Line(lump, "00010002")["quantity"] = 1;
+            Line(lump, "00010002")["tom_amt"] = 500;
+            Assert.Equal(500.0, Line(acc.ReTotal2(lump, "1", "S1", "AC9"), "00010002")["tom_amt"]);
         }
 
         [Fact]
