@@ -168,7 +168,7 @@ namespace Cylalor
 			
 				//判断是否记录已存在
 				string cmdText = "select count(*) from "+ Tablename +" where projectcode='"
-					+ this.ps_ProjectCode.Trim().Replace("'","''") + "'" + " and Sproj='"+this.ps_Sproj.Replace("'","''")+"' ";
+					+ this.ps_ProjectCode.Trim().Replace("'","''") + "'" + " and Sproj='"+this.ps_Sproj.Trim().Replace("'","''")+"' ";
 				// The insert goes ahead only when no row has this project and section. Any count
 				// above zero returns -2, and nothing is written.
 				int li_Y = modifydb.DBCount(cmdText) ;
@@ -553,7 +553,7 @@ namespace Cylalor
 			
 				//判断是否记录已存在
 				string cmdText = "select count(*) from "+ Tablename +" where projectcode='"
-					+ this.ps_ProjectCode.Trim().Replace("'","''")+ "'" + " and Sproj='"+this.ps_Sproj.Replace("'","''") + "' " ;
+					+ this.ps_ProjectCode.Trim().Replace("'","''")+ "'" + " and Sproj='"+this.ps_Sproj.Trim().Replace("'","''") + "' " ;
 				// The update runs only when exactly one row matches. A count of zero, or more than
 				// one, returns -2, so a duplicated key never gets a multi-row update.
 				int li_Y = modifydb.DBCount(cmdText) ;
@@ -1002,15 +1002,18 @@ namespace Cylalor
 				
 					// The key values are spliced into the WHERE clause with single quotes doubled,
 					// while the changed values travel as parameters. Every parameter's position
-					// therefore refers only to the SET list.
-					cmdText = "update "+ Tablename +" set "
-						+ strvalue.Substring(0,strvalue.Length-1) 
-						+ " where projectcode='" + this.ps_ProjectCode.Trim().Replace("'","''") + "'"
-						+ " and Sproj='" + this.ps_Sproj.Trim().Replace("'","''") + "' ";
+					// therefore refers only to the SET list. With nothing to set, nothing is run.
+					if (strvalue.Length > 0)
+					{
+						cmdText = "update "+ Tablename +" set "
+							+ strvalue.Substring(0,strvalue.Length-1) 
+							+ " where projectcode='" + this.ps_ProjectCode.Trim().Replace("'","''") + "'"
+							+ " and Sproj='" + this.ps_Sproj.Trim().Replace("'","''") + "' ";
 				
-					cmd.CommandText = cmdText;
-					// The DBCmd result is passed back unchanged as this method's return value.
-					li_return = modifydb.DBCmd(cmd) ;
+						cmd.CommandText = cmdText;
+						// The DBCmd result is passed back unchanged as this method's return value.
+						li_return = modifydb.DBCmd(cmd) ;
+					}
 				
 					cmd = null ;
 					modifydb = null ;
