@@ -137,6 +137,9 @@ namespace Cylalor
 			lssql=lssql+" where a.projectCode='"+prjcode.Trim()+"'";
 			if(this.ps_srckind.ToUpper()=="SUBCHG")
 				lssql=lssql+" and a.chgCount=" + ChgCount;
+			bool lb_sproj=this.ps_srckind.ToUpper()=="SUBCHG" || this.ps_srckind.ToUpper()=="SUB";
+			if(lb_sproj)
+				lssql=lssql+" and a.sproj=?";
 
 			if(WhereStr.Trim().Length>0)
 			{
@@ -150,7 +153,7 @@ namespace Cylalor
 			lssql=lssql+" order by printno";
 
 			ModifyDB lModifyDB=new ModifyDB(prjcode,this.lal_LogData);
-			DataTable dt_temp=lModifyDB.DBList(lssql);
+			DataTable dt_temp=lModifyDB.DBList(lb_sproj ? ModifyDB.Command(lssql,sProjectCode.Trim()) : ModifyDB.Command(lssql));
 			
 			if(prjcode.Trim().Length==0)
 				lssql="Select * from pubDecimal where projectCode='mrsDefault'";

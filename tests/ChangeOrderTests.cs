@@ -147,6 +147,7 @@ namespace Cylalor.Tests
         public void ListWithResourcesAndDecimals()
         {
             Items("CO4");
+            Db.Item("CO4", 1, "0001", "B", "m", 1, 50, sproj: "S2");
             Db.Run("update SubItemA set QtyDec=? where projectCode=? and sNo=?", 4, "CO4", 3);
             Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cName, cost, costKind, QtyDec) values (?, ?, ?, ?, ?, ?, ?)", "CO4", 102, "R2", "Rebar", 18, "M", 1);
             Db.Run("insert into SubProjMrsA (projectCode, pubCode, cylalorCode, cName, cost, costKind) values (?, ?, ?, ?, ?, ?)", "CO4", 103, "R3", "Cash", 35, "$");
@@ -154,8 +155,9 @@ namespace Cylalor.Tests
             Db.Run("update SubChgItemA set shareSno=? where projectCode=? and sNo in (?, ?)", 2, "CO4", 3, 4);
             Sub_ChgItemA chg = new Sub_ChgItemA(Db.Log());
 
-            // without a pubDecimal row: 2, 0, 0
+            // without a pubDecimal row: 2, 0, 0; S2's item stays out
             DataTable dt = chg.ListItem2("", "CO4", "S1", "1");
+            Assert.Equal(7, dt.Rows.Count);
             DataRow priced = Row(dt, "00010001");
             Assert.Equal("R2", priced["pccescode"]);
             Assert.Equal(18.0, priced["cost"]);
