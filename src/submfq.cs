@@ -130,8 +130,7 @@ namespace Cylalor
       if (iitem_no != "0")
       {
         // 工項異動部分 chg chgCount ------------------共同
-        ModifyDB pubdb2 = pubdb1;
-        DataTable dt_chg = pubdb2.DBList(ModifyDB.Command("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + " and sProj=?", subcode.Trim()));
+        DataTable dt_chg = pubdb1.DBList(ModifyDB.Command("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + " and sProj=?", subcode.Trim()));
         DataView mymaster = dt_chg.DefaultView;
         for (int i = 0; i < dt_mytable.Rows.Count; i++)
         {
@@ -156,16 +155,15 @@ namespace Cylalor
 
       pubdb1 = null;
 
-      bool mybug = true;
       sub_acc myacc = new sub_acc(lal_LogData);
       DateTime mydate = System.DateTime.Now;
 
-      DataTable dt_bugname = myacc.ListItem("queue = " + ls_que, subcode, prjcode);
+      DataTable dt_acc = myacc.ListItem("queue = " + ls_que, subcode, prjcode);
 
-      if (dt_bugname.Rows.Count == 0)
-        mybug = false;
+      if (dt_acc.Rows.Count == 0)
+        mydate = System.DateTime.Now;
       else
-        mydate = PubTools.Str2DateTime(dt_bugname.Rows[0]["Date_Insp"].ToString());
+        mydate = PubTools.Str2DateTime(dt_acc.Rows[0]["Date_Insp"].ToString());
 
       dt_mytable.Columns.Add("pre_prec");
       dt_mytable.Columns.Add("acc_prec");
@@ -311,8 +309,7 @@ namespace Cylalor
       if (iitem_no != "0")
       {
         // 工項異動部分 chg chgCount ------------------共同
-        ModifyDB pubdb2 = pubdb;
-        DataTable dt_chg = pubdb2.DBList(ModifyDB.Command("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + " and sProj=?", subcode.Trim()));
+        DataTable dt_chg = pubdb.DBList(ModifyDB.Command("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + " and sProj=?", subcode.Trim()));
         DataView mymaster = dt_chg.DefaultView;
         for (int i = 0; i < dt_mytable.Rows.Count; i++)
         {
@@ -338,16 +335,15 @@ namespace Cylalor
 
       pubdb = null;
 
-      bool mybug = true;
       sub_acc myacc = new sub_acc(lal_LogData);
       DateTime mydate = System.DateTime.Now;
 
-      DataTable dt_bugname = myacc.ListItem("queue = " + ls_que, subcode, prjcode);
+      DataTable dt_acc = myacc.ListItem("queue = " + ls_que, subcode, prjcode);
 
-      if (dt_bugname.Rows.Count == 0)
+      if (dt_acc.Rows.Count == 0)
         mydate = System.DateTime.Now;
       else
-        mydate = PubTools.Str2DateTime(dt_bugname.Rows[0]["Date_Insp"].ToString());
+        mydate = PubTools.Str2DateTime(dt_acc.Rows[0]["Date_Insp"].ToString());
 
       dt_mytable.Columns.Add("pre_prec");
       dt_mytable.Columns.Add("acc_prec");
@@ -466,8 +462,7 @@ namespace Cylalor
       if (iitem_no != "0")
       {
         // 工項異動部分 chg chgCount ------------------共同
-        ModifyDB pubdb2 = pubdb;
-        DataTable dt_chg = pubdb2.DBList(ModifyDB.Command("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + " and sProj=?", subcode.Trim()));
+        DataTable dt_chg = pubdb.DBList(ModifyDB.Command("Select * from SubChgItemA Where ProjectCode='" + SqlText(prjcode) + "' and chgCount=" + iitem_no + " and sProj=?", subcode.Trim()));
         DataView mymaster = dt_chg.DefaultView;
         for (int i = 0; i < dt_mytable.Rows.Count; i++)
         {
@@ -525,16 +520,15 @@ namespace Cylalor
 
       pubdb = null;
 
-      bool mybug = true;
       sub_acc myacc = new sub_acc(lal_LogData);
       DateTime mydate = System.DateTime.Now;
 
-      DataTable dt_bugname = myacc.ListItem("queue = " + ls_que, subcode, prjcode);
+      DataTable dt_acc = myacc.ListItem("queue = " + ls_que, subcode, prjcode);
 
-      if (dt_bugname.Rows.Count == 0)
+      if (dt_acc.Rows.Count == 0)
         mydate = System.DateTime.Now;
       else
-        mydate = PubTools.Str2DateTime(dt_bugname.Rows[0]["Date_Insp"].ToString());
+        mydate = PubTools.Str2DateTime(dt_acc.Rows[0]["Date_Insp"].ToString());
 
       dt_mytable.Columns.Add("pre_prec");
       dt_mytable.Columns.Add("acc_prec");
