@@ -344,7 +344,7 @@ namespace Cylalor
 			{
 				double dbQuantity=0;
 				try {
-					dbQuantity=(double)PubTools.ARound(thisRow["quantity"],4);
+					dbQuantity=PubTools.ARound(thisRow["quantity"],4);
 				} catch {
 					dbQuantity=1;
 				}
@@ -1049,10 +1049,10 @@ namespace Cylalor
 		public double GetAmount(string quecode, string subcode, string prjcode)
 		{
 			submfq mfq = new submfq(lal_LogData);
-			System.Data.DataTable dt721=mfq.ListItem("",quecode, subcode, prjcode);
+			System.Data.DataTable dt=mfq.ListItem("",quecode, subcode, prjcode);
 			mfq=null;
 
-			double retAMT=GetAmount(dt721);
+			double retAMT=GetAmount(dt);
 
 			return retAMT;
 
