@@ -733,10 +733,10 @@ namespace Cylalor
             m_logdata.Add("契約項目複製");
 
             ModifyDB l_Sql = new ModifyDB("", lal_LogData);
-            string sDownKind = l_Sql.ls_UseDataBase;
+            string sDataBase = l_Sql.ls_UseDataBase;
             Cylalor.ReSet2Mrs Re_Mrs = new Cylalor.ReSet2Mrs(m_logdata);
-            DataSet MrsDS = Re_Mrs.GetDataSet(sDownKind, "BUD", sProjectCode, srcDT, 1);
-            Re_Mrs.InputDataSet(sDownKind, ps_srckind, sProjectCode, MrsDS, 1, "");
+            DataSet MrsDS = Re_Mrs.GetDataSet(sDataBase, "BUD", sProjectCode, srcDT, 1);
+            Re_Mrs.InputDataSet(sDataBase, ps_srckind, sProjectCode, MrsDS, 1, "");
         }
 		/// <summary>
         /// 由mrs重取成本
@@ -1383,12 +1383,12 @@ namespace Cylalor
 							if(CalcOK)
 							{
 								dr["CalcOK"]="1";
-								double rate1 = uf_totalAmt;
-								double rate2 = PubTools.Str2Double(dr["rate"].ToString());
+								double ss_amt = uf_totalAmt;
+								double rate = PubTools.Str2Double(dr["rate"].ToString());
 								// The fee is a percentage of the summed base. Example: base 200000
 								// at rate 5 gives 200000*5/100 = 10000, rounded to ia_set[2]
 								// places.
-								uf_totalAmt = PubTools.ARound(rate2 * rate1 / 100,ia_set[2]);
+								uf_totalAmt = PubTools.ARound(rate * ss_amt / 100,ia_set[2]);
 
 								dr["amount"] = uf_totalAmt;
 								dr["qty"]=1;
@@ -1563,11 +1563,10 @@ namespace Cylalor
 								PrintNoDV.RowFilter="PrintNo like '"+Fil_PN+"%' and len(trim(PrintNo)) = "+(4+Fil_PN.Length);
 								for (int lb_look=0;lb_look<PrintNoDV.Count;lb_look++)
 								{
-									// This variable holds the child's Kind, not a print number. Z
-									// children are left out so that subtotals are not counted
+									// Z children are left out so that subtotals are not counted
 									// twice.
-									string printno = PrintNoDV[lb_look]["Kind"].ToString().ToUpper();
-									if(printno!="Z")
+									string kind = PrintNoDV[lb_look]["Kind"].ToString().ToUpper();
+									if(kind!="Z")
 									{
 										if(PrintNoDV[lb_look]["CalcAmt"].ToString()=="1")
 											m_amount += PubTools.Str2Double(PrintNoDV[lb_look]["amount"].ToString());
@@ -1617,8 +1616,8 @@ namespace Cylalor
 									PrintNoDV.RowFilter="PrintNo like '"+Fil_PN.Substring(0,Fil_PN.Length-4)+"%' and len(trim(PrintNo)) = "+Fil_PN.Length;
 									for (int lb_look=0;lb_look<PrintNoDV.Count;lb_look++)
 									{
-										string printno = PrintNoDV[lb_look]["Kind"].ToString().ToUpper();
-										if(printno!="Z")
+										string kind = PrintNoDV[lb_look]["Kind"].ToString().ToUpper();
+										if(kind!="Z")
 										{
 											if(PrintNoDV[lb_look]["CalcAmt"].ToString()=="1")
 												m_amount += PubTools.Str2Double(PrintNoDV[lb_look]["amount"].ToString());
@@ -1659,14 +1658,14 @@ namespace Cylalor
 								}
 								if(CalcFlag)
 								{
-									double rate1 = m_amount;
-									double rate2 = PubTools.Str2Double(dr["Rate"].ToString());
+									double ss_amt = m_amount;
+									double rate = PubTools.Str2Double(dr["Rate"].ToString());
 									m_amount = 0;
 									dr["Qty"] = 1;
 									// F amounts here are rounded to whole units, whereas ReTotal1
 									// uses the configured number of places.
-									dr["Cost"] = PubTools.ARound(rate2 * rate1 / 100,0);
-									dr["Amount"]=PubTools.ARound(rate2 * rate1 / 100,0);
+									dr["Cost"] = PubTools.ARound(rate * ss_amt / 100,0);
+									dr["Amount"]=PubTools.ARound(rate * ss_amt / 100,0);
 
 									dr["CalcAmt"]="1";
 
@@ -1693,22 +1692,22 @@ namespace Cylalor
 								if(CalcFlag)
 								{
 									ChildDV.RowFilter="PrintNo = '"+Fil_PN+"' ";
-									double rate1 = m_amount;
+									double ss_amt = m_amount;
 									m_amount = 0;
 									for (int lb_len=0;lb_len<ChildDV.Count;lb_len++)
 									{
 										double down = PubTools.Str2Double(ChildDV[lb_len]["down"].ToString());
 										double up = PubTools.Str2Double(ChildDV[lb_len]["up"].ToString());
-										double rate2  = PubTools.Str2Double(ChildDV[lb_len]["rate"].ToString());
+										double rate  = PubTools.Str2Double(ChildDV[lb_len]["rate"].ToString());
 										// Same banded calculation as in ReTotal1, but the sum is
 										// kept unrounded and rounded to whole units only once at
 										// the end.
-										if(rate1>down)
+										if(ss_amt>down)
 										{
-											if(rate1>up)
-												m_amount += (up-down)*rate2/100;
+											if(ss_amt>up)
+												m_amount += (up-down)*rate/100;
 											else
-												m_amount += (rate1-down)*rate2/100;
+												m_amount += (ss_amt-down)*rate/100;
 										}
 									}
 									dr["Qty"] = 1;
@@ -1739,11 +1738,11 @@ namespace Cylalor
 								}
 								if(CalcFlag)
 								{
-									string str_1=dr["Formula"].ToString().Trim();
+									string formula=dr["Formula"].ToString().Trim();
 									double Con1 = 1;
 									// U rows turn the summed base into an amount through the row's
 									// Formula via CalcFormula3. Con1 is a multiplier fixed at 1.
-									double amt1 = PubTools.CalcFormula3(str_1,m_amount);
+									double amt1 = PubTools.CalcFormula3(formula,m_amount);
 									m_amount = Con1 * amt1;
 
 									dr["Qty"] = 1;
@@ -1792,7 +1791,7 @@ namespace Cylalor
 			double Amount = this.GetAmount(ldt_mytable);
 
 			int TryCalTimes=0;
-			double osset=0;
+			double offset=0;
 			for(;;)
 			{
 				// Scales the unlocked costs by the ratio of target to current total, then
@@ -1803,17 +1802,17 @@ namespace Cylalor
 				Amount = this.GetAmount(ldt_mytable);
 				TryCalTimes++;
 
-				osset = Math.Abs(New_Cost - Amount);
+				offset = Math.Abs(New_Cost - Amount);
 				// A gap under 100 stops the loop at once by pushing the counter past the limit.
 				// Otherwise it stops after 10 rounds.
-				if(osset<100)
+				if(offset<100)
 					TryCalTimes=999;
 				if(TryCalTimes>=10)
 					break;
 			}
-			if(osset!=0)
+			if(offset!=0)
 			{
-				osset = New_Cost - Amount;
+				offset = New_Cost - Amount;
 				bool ShareErrFlag=true;
 				// Any remaining gap is loaded onto the first row with Share "1" by changing its unit
 				// cost. A Qty of 0 divides by zero.
@@ -1822,7 +1821,7 @@ namespace Cylalor
 					if(dr["Share"].ToString()=="1")
 					{
 						double m_qty = PubTools.Str2Double(dr["Qty"].ToString());
-						double m_amount = PubTools.Str2Double(dr["Amount"].ToString()) + osset;
+						double m_amount = PubTools.Str2Double(dr["Amount"].ToString()) + offset;
 						dr["Cost"] = PubTools.ARound(m_amount/m_qty,2);
 						ShareErrFlag=false;
 						break;
@@ -1870,11 +1869,11 @@ namespace Cylalor
 			{
 				if(dr["dsctlock"].ToString()!="1")
 				{
-					double OldRate = PubTools.Str2Double(dr["cost"].ToString());
+					double old_cost = PubTools.Str2Double(dr["cost"].ToString());
 					// Unit costs are rounded to whole units after scaling. Rows with dsctlock "1"
 					// keep their price.
-					double NewRate = PubTools.ARound( OldRate * New_Rate,0);
-					dr["cost"] = NewRate;
+					double new_cost = PubTools.ARound( old_cost * New_Rate,0);
+					dr["cost"] = new_cost;
 				}
 			}
 			ldt_mytable = ReTotal2(ldt_mytable,subcode,prjcode);
