@@ -771,13 +771,13 @@ namespace Cylalor
 									/// </summary>
 								if(s_printno=="".PadLeft(32,'9'))
 								{
-									string sqlst1="";
-									string sqlst2=f_amt.ToString();
+									string s_preAmt="";
+									string s_postAmt=f_amt.ToString();
 									
 									if(PubTools.Str2Int(ChgCount)==1)
 									{		
 										sub_Ctr lsub_Ctr=new sub_Ctr(lal_LogData);
-										sqlst1=lsub_Ctr.GetAmount(sProjectCode,prjcode).ToString();
+										s_preAmt=lsub_Ctr.GetAmount(sProjectCode,prjcode).ToString();
 										lsub_Ctr=null;
 									}
 									else
@@ -793,19 +793,19 @@ namespace Cylalor
 											{
 												if(i>1)
 												{
-													sqlst1=lt_subchg.Rows[i-2]["postamt"].ToString();//抓前次變更後金額
+													s_preAmt=lt_subchg.Rows[i-2]["postamt"].ToString();//抓前次變更後金額
 												}
 												else
 												{//第一次變更前			
 													sub_Ctr lsub_Ctr=new sub_Ctr(lal_LogData);
-													sqlst1=lsub_Ctr.GetAmount(sProjectCode,prjcode).ToString();
+													s_preAmt=lsub_Ctr.GetAmount(sProjectCode,prjcode).ToString();
 													lsub_Ctr=null;
 												}	
 											}
 										}
 									}
 
-									sqlst="update subChgMain set preAmt="+PubTools.Str2Double(sqlst1).ToString()+",postAmt="+PubTools.Str2Double(sqlst2).ToString()+" where projectcode='"+prjcode.Trim()+"' and chgCount="+ChgCount+" and sProj=? ";
+									sqlst="update subChgMain set preAmt="+PubTools.Str2Double(s_preAmt).ToString()+",postAmt="+PubTools.Str2Double(s_postAmt).ToString()+" where projectcode='"+prjcode.Trim()+"' and chgCount="+ChgCount+" and sProj=? ";
 									lModifyDB.DBCmd(ModifyDB.Command(sqlst,sProjectCode.Trim()));
 								}
 							}
