@@ -54,21 +54,21 @@ namespace Cylalor
          public System.Data.DataTable ListItem(string WhereStr, string subcode, string prjcode,string ls_Queue)
          {
             //取出符合要求集合
-			    string ls_Insert;
-                ls_Insert = "Select * from SubDudect where project='"+SqlText(prjcode.Trim())+"' and sproj='"+SqlText(subcode.Trim())+"' and queue ="+PubTools.Str2Int(ls_Queue);
+			    string ls_Select;
+                ls_Select = "Select * from SubDudect where project='"+SqlText(prjcode.Trim())+"' and sproj='"+SqlText(subcode.Trim())+"' and queue ="+PubTools.Str2Int(ls_Queue);
                 // ps_flag is instance state, not a parameter. Once set, it narrows every later
                 // listing on this object until it is set back to null.
                 if(ps_flag!=null)
-                ls_Insert = ls_Insert + " and flag = '"+SqlText(ps_flag)+"'";
+                ls_Select = ls_Select + " and flag = '"+SqlText(ps_flag)+"'";
                 // WhereStr is appended as it stands after "and", so it must be a complete
                 // condition in SQL syntax. An empty or blank string adds nothing.
                 if (WhereStr.Trim().Length > 0)
-                    ls_Insert = ls_Insert+" and "+WhereStr;
-                ls_Insert = ls_Insert+" order by ListNo ";
+                    ls_Select = ls_Select+" and "+WhereStr;
+                ls_Select = ls_Select+" order by ListNo ";
 			    ModifyDB LObj;
 			    System.Data.DataTable Dt;
 			    LObj = new ModifyDB(prjcode,lal_LogData);
-			    Dt = LObj.DBList(ls_Insert);
+			    Dt = LObj.DBList(ls_Select);
 			    LObj = null;
 			    return Dt;	
          }
@@ -80,15 +80,15 @@ namespace Cylalor
          public int MaxListNo(string WhereStr, string subcode, string prjcode,string ls_Queue)
          {
             //取出符合要求集合
-			    string ls_Insert;
-                ls_Insert = "Select * from SubDudect where project='"+SqlText(prjcode.Trim())+"' and sproj='"+SqlText(subcode.Trim())+"' and queue ="+PubTools.Str2Int(ls_Queue);
+			    string ls_Select;
+                ls_Select = "Select * from SubDudect where project='"+SqlText(prjcode.Trim())+"' and sproj='"+SqlText(subcode.Trim())+"' and queue ="+PubTools.Str2Int(ls_Queue);
                 if( WhereStr.Trim().Length > 0 )
-                    ls_Insert = ls_Insert+" and "+WhereStr;				
-                ls_Insert = ls_Insert+" order by ListNo ";
+                    ls_Select = ls_Select+" and "+WhereStr;				
+                ls_Select = ls_Select+" order by ListNo ";
 			    ModifyDB LObj;
 			    System.Data.DataTable Dt;
                 LObj = new ModifyDB(prjcode, lal_LogData);
-			    Dt = LObj.DBList(ls_Insert);
+			    Dt = LObj.DBList(ls_Select);
                 int li_count = Dt.Rows.Count;
 			    LObj = null;
 			    return li_count;	
@@ -101,12 +101,12 @@ namespace Cylalor
          public int MaxListNo(string subcode, string prjcode, string ls_Queue)
          {
              //取出符合要求集合
-             string ls_Insert;
-             ls_Insert = "Select Max(ListNo) as ListNo from SubDudect where project='" + SqlText(prjcode.Trim()) + "' and sproj='" + SqlText(subcode.Trim()) + "' and queue =" + PubTools.Str2Int(ls_Queue);
+             string ls_Select;
+             ls_Select = "Select Max(ListNo) as ListNo from SubDudect where project='" + SqlText(prjcode.Trim()) + "' and sproj='" + SqlText(subcode.Trim()) + "' and queue =" + PubTools.Str2Int(ls_Queue);
              ModifyDB LObj;
              System.Data.DataTable Dt;
              LObj = new ModifyDB(prjcode, lal_LogData);
-             Dt = LObj.DBList(ls_Insert);
+             Dt = LObj.DBList(ls_Select);
              int li_count = Dt.Rows.Count;
              // Rows.Count is the default, for the case where the query returns no row at all.
              if (Dt.Rows.Count > 0)

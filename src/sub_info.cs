@@ -171,9 +171,9 @@ namespace Cylalor
 					+ this.ps_ProjectCode.Trim().Replace("'","''") + "'" + " and Sproj='"+this.ps_Sproj.Trim().Replace("'","''")+"' ";
 				// The insert goes ahead only when no row has this project and section. Any count
 				// above zero returns -2, and nothing is written.
-				int li_Y = modifydb.DBCount(cmdText) ;
+				int li_Count = modifydb.DBCount(cmdText) ;
 			
-				if (li_Y == 0) 
+				if (li_Count == 0) 
 				{
 					//构造插入语句
 					string strField = "";
@@ -556,9 +556,9 @@ namespace Cylalor
 					+ this.ps_ProjectCode.Trim().Replace("'","''")+ "'" + " and Sproj='"+this.ps_Sproj.Trim().Replace("'","''") + "' " ;
 				// The update runs only when exactly one row matches. A count of zero, or more than
 				// one, returns -2, so a duplicated key never gets a multi-row update.
-				int li_Y = modifydb.DBCount(cmdText) ;
+				int li_Count = modifydb.DBCount(cmdText) ;
 			
-				if (li_Y == 1) 
+				if (li_Count == 1) 
 				{
 					//构造update语句
 					string strvalue = "" ;
