@@ -1000,23 +1000,23 @@ namespace Cylalor
 					
 					case "Z" :
 					
-						string uf_PrintNoZ = "";
+						string uf_SqlStrZ = "";
 						// A PrintNo starting with "9999" is treated as the grand total and sums
 						// every 4-character row. Substring(0,4) throws on a PrintNo shorter than 4
 						// characters.
 						if(dr["printno"].ToString().Trim().Substring(0,4)=="9999")
-							uf_PrintNoZ= "select sum(amount) from subitema where projectcode='"+prjcode.Trim().Replace("'", "''")+"' and sproj='"+subcode.Trim().Replace("'", "''")+"' and len(rtrim(printno))=4";
+							uf_SqlStrZ= "select sum(amount) from subitema where projectcode='"+prjcode.Trim().Replace("'", "''")+"' and sproj='"+subcode.Trim().Replace("'", "''")+"' and len(rtrim(printno))=4";
 						else
 						{
 							// For other Z rows, the last 4 characters are dropped so that all
 							// non-B, non-Z rows under the parent code are summed.
 							string uf_PrintNo1 = dr["printno"].ToString().Trim().Substring(0,dr["printno"].ToString().Trim().Length-4);
-							uf_PrintNoZ = "select sum(amount) from subitema where projectcode='"+prjcode.Trim().Replace("'", "''")+"' and sproj='"+subcode.Trim().Replace("'", "''")+"' and printno like '"+uf_PrintNo1.Replace("'", "''")+"%' and upper(kind) <>'B' and upper(kind) <>'Z'";
+							uf_SqlStrZ = "select sum(amount) from subitema where projectcode='"+prjcode.Trim().Replace("'", "''")+"' and sproj='"+subcode.Trim().Replace("'", "''")+"' and printno like '"+uf_PrintNo1.Replace("'", "''")+"%' and upper(kind) <>'B' and upper(kind) <>'Z'";
 						}
 						double uf_AmountZ=0;
 						try
 						{ 
-							uf_AmountZ = double.Parse(chg_Data.DBGetValue(uf_PrintNoZ)); 
+							uf_AmountZ = double.Parse(chg_Data.DBGetValue(uf_SqlStrZ)); 
 						}
 						catch{}
 						if(uf_AmountZ<0) uf_AmountZ=0;
@@ -1128,16 +1128,16 @@ namespace Cylalor
 					
 					case "Z" :
 					
-						string uf_PrintNoZ = "";
+						string uf_SqlStrZ = "";
 						if(dr["printno"].ToString().Trim().Substring(0,4)=="9999")
-							uf_PrintNoZ= "select sum(amount) from subitema where projectcode='"+prjcode.Trim().Replace("'", "''")+"' and sproj='"+subcode.Trim().Replace("'", "''")+"' and len(rtrim(printno))=4";
+							uf_SqlStrZ= "select sum(amount) from subitema where projectcode='"+prjcode.Trim().Replace("'", "''")+"' and sproj='"+subcode.Trim().Replace("'", "''")+"' and len(rtrim(printno))=4";
 						else
 						{
 							string uf_PrintNo1 = dr["printno"].ToString().Trim().Substring(0,dr["printno"].ToString().Trim().Length-4);
-							uf_PrintNoZ = "select sum(amount) from subitema where projectcode='"+prjcode.Trim().Replace("'", "''")+"' and sproj='"+subcode.Trim().Replace("'", "''")+"' and printno like '"+uf_PrintNo1.Replace("'", "''")+"%' and upper(kind) <>'B' and upper(kind) <>'Z'";
+							uf_SqlStrZ = "select sum(amount) from subitema where projectcode='"+prjcode.Trim().Replace("'", "''")+"' and sproj='"+subcode.Trim().Replace("'", "''")+"' and printno like '"+uf_PrintNo1.Replace("'", "''")+"%' and upper(kind) <>'B' and upper(kind) <>'Z'";
 						}
 						double uf_AmountZ=0;
-						try{ uf_AmountZ = double.Parse(chg_Data.DBGetValue(uf_PrintNoZ));}catch{}
+						try{ uf_AmountZ = double.Parse(chg_Data.DBGetValue(uf_SqlStrZ));}catch{}
 						if(uf_AmountZ<0) uf_AmountZ=0;
 						dr["amount"] = uf_AmountZ;
 						dr["qty"]=1;
