@@ -972,13 +972,13 @@ namespace Cylalor
 
 		public void Append_New_Queue(string quecode,string subcode,string prjcode)
 		{			
-			ArrayList lal_DecLog = new ArrayList();
-			lal_DecLog.Add("3");
-			lal_DecLog.Add("2");
-			lal_DecLog.Add("0");
-			lal_DecLog.Add("3");
-			lal_DecLog.Add("2");
-			lal_DecLog.Add("2");
+			ArrayList lal_SetDec = new ArrayList();
+			lal_SetDec.Add("3");
+			lal_SetDec.Add("2");
+			lal_SetDec.Add("0");
+			lal_SetDec.Add("3");
+			lal_SetDec.Add("2");
+			lal_SetDec.Add("2");
 			string lss_mycommand = "";
 			if (prjcode.Trim().Length==0)
 				lss_mycommand = "Select * from pubDecimal where projectCode='mrsDefault'";
@@ -990,13 +990,13 @@ namespace Cylalor
 			
 			if (ldt_decitem.Rows.Count > 0)
 			{				
-				lal_DecLog.Clear();
-				lal_DecLog.Add(ldt_decitem.Rows[0]["itemqty"].ToString());
-				lal_DecLog.Add(ldt_decitem.Rows[0]["itemcost"].ToString());
-				lal_DecLog.Add(ldt_decitem.Rows[0]["itemamt"].ToString());
-				lal_DecLog.Add(ldt_decitem.Rows[0]["analysisqty"].ToString());
-				lal_DecLog.Add(ldt_decitem.Rows[0]["analysiscost"].ToString());
-				lal_DecLog.Add(ldt_decitem.Rows[0]["analysisamt"].ToString());
+				lal_SetDec.Clear();
+				lal_SetDec.Add(ldt_decitem.Rows[0]["itemqty"].ToString());
+				lal_SetDec.Add(ldt_decitem.Rows[0]["itemcost"].ToString());
+				lal_SetDec.Add(ldt_decitem.Rows[0]["itemamt"].ToString());
+				lal_SetDec.Add(ldt_decitem.Rows[0]["analysisqty"].ToString());
+				lal_SetDec.Add(ldt_decitem.Rows[0]["analysiscost"].ToString());
+				lal_SetDec.Add(ldt_decitem.Rows[0]["analysisamt"].ToString());
 			}
 			DateTime date_insp = DateTime.Now;
 			
@@ -1026,7 +1026,7 @@ namespace Cylalor
 			if (iitem_no == "0")
 			{
 				sub_Ctr dia_subCtr=new sub_Ctr(lal_LogData);
-				ldt_subCtr = dia_subCtr.ListItem("",subcode.Trim(),prjcode.Trim(),lal_DecLog);
+				ldt_subCtr = dia_subCtr.ListItem("",subcode.Trim(),prjcode.Trim(),lal_SetDec);
 				dia_subCtr=null;
 			}
 			else
@@ -1041,8 +1041,8 @@ namespace Cylalor
 			
 			foreach (DataRow fdr_mychild in ldt_subCtr.Rows)  //更新最新資訊
 			{
-				idouble_itemcost = PubTools.ARound(PubTools.Str2Double(fdr_mychild["cost"].ToString()), PubTools.Str2Int(lal_DecLog[1].ToString()));
-				idouble_itemqty = PubTools.ARound(PubTools.Str2Double(fdr_mychild["qty"].ToString()), PubTools.Str2Int(lal_DecLog[0].ToString()));						
+				idouble_itemcost = PubTools.ARound(PubTools.Str2Double(fdr_mychild["cost"].ToString()), PubTools.Str2Int(lal_SetDec[1].ToString()));
+				idouble_itemqty = PubTools.ARound(PubTools.Str2Double(fdr_mychild["qty"].ToString()), PubTools.Str2Int(lal_SetDec[0].ToString()));						
 				
 				ps_prjcode = prjcode.Trim();
 				ps_subcode = subcode.Trim();
