@@ -563,7 +563,6 @@ namespace Cylalor
 								
 								if (dvTmp.Count>0)
 								{																		
-									double dbRate2=PubTools.Str2Double(thisRow["Rate"].ToString());
 									thisRow["tom_amt"]=PubTools.ARound(PubTools.Str2Double(dvTmp[0]["this_qty"])*dbValue3,iDecimalAmt);
 									thisRow["quantity"]=dvTmp[0]["this_qty"];										
 									thisRow["CalcAmt"]="1";
