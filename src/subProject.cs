@@ -194,12 +194,12 @@ namespace Cylalor
 			// These six deletes run as one batch, separated by carriage returns, so detail rows go
 			// together with the header. subacc and submfq name their key column "project" instead
 			// of "projectCode".
-			myOleDbCommand.CommandText =  "Delete subProject where projectCode=? and sproj=?" + (char)13;
-			myOleDbCommand.CommandText += "Delete SubItemA where projectCode=? and sproj=?" + (char)13;
-			myOleDbCommand.CommandText += "Delete SubItemB where projectCode=? and sproj=?" + (char)13;
-			myOleDbCommand.CommandText += "Delete SubItemC where projectCode=? and sproj=?" + (char)13;
-			myOleDbCommand.CommandText += "Delete subacc where project=? and sproj=?" + (char)13;
-			myOleDbCommand.CommandText += "Delete submfq where project=? and sproj=?" + (char)13;
+			myOleDbCommand.CommandText =  "Delete subProject where projectCode=? and sproj=?" + '\r';
+			myOleDbCommand.CommandText += "Delete SubItemA where projectCode=? and sproj=?" + '\r';
+			myOleDbCommand.CommandText += "Delete SubItemB where projectCode=? and sproj=?" + '\r';
+			myOleDbCommand.CommandText += "Delete SubItemC where projectCode=? and sproj=?" + '\r';
+			myOleDbCommand.CommandText += "Delete subacc where project=? and sproj=?" + '\r';
+			myOleDbCommand.CommandText += "Delete submfq where project=? and sproj=?" + '\r';
 			// OleDb binds ? placeholders by position, not by name. Each statement takes (project,
 			// sproj) in that order, which makes 12 parameters: P1 to P12. If you add or reorder a
 			// statement, the loop count must change with it.
