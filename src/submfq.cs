@@ -1001,12 +1001,12 @@ namespace Cylalor
 			DateTime date_insp = DateTime.Now;
 			
 			sub_acc subaccount = new sub_acc(lal_LogData);
-			DataTable ldt_diasub = subaccount.ListItem("queue = " + SqlNumber(quecode),subcode,prjcode);
+			DataTable ldt_subacc = subaccount.ListItem("queue = " + SqlNumber(quecode),subcode,prjcode);
 			subaccount=null;
 
-			if (ldt_diasub.Rows.Count==1)
+			if (ldt_subacc.Rows.Count==1)
 			{				
-				date_insp = PubTools.Str2DateTime(ldt_diasub.Rows[0]["Date_Insp"].ToString());
+				date_insp = PubTools.Str2DateTime(ldt_subacc.Rows[0]["Date_Insp"].ToString());
 			}			
 				
 			sub_ChgMain tSubChgMain = new sub_ChgMain(lal_LogData);
@@ -1025,9 +1025,9 @@ namespace Cylalor
 			DataTable ldt_subCtr;
 			if (iitem_no == "0")
 			{
-				sub_Ctr dia_subCtr=new sub_Ctr(lal_LogData);
-				ldt_subCtr = dia_subCtr.ListItem("",subcode.Trim(),prjcode.Trim(),lal_SetDec);
-				dia_subCtr=null;
+				sub_Ctr lsub_Ctr=new sub_Ctr(lal_LogData);
+				ldt_subCtr = lsub_Ctr.ListItem("",subcode.Trim(),prjcode.Trim(),lal_SetDec);
+				lsub_Ctr=null;
 			}
 			else
 			{
