@@ -1149,7 +1149,7 @@ namespace Cylalor
 			if (NewAccdata["AutoRes"].ToString()=="0")
 				autoResRate=PubTools.Str2Double(NewAccdata["reserve"].ToString());
 			else
-				autoResRate=PubTools.ARound((sum_ITEM_Amt+0)*projresrate/100 , 0);
+				autoResRate=PubTools.ARound(sum_ITEM_Amt*projresrate/100 , 0);
             
 			//Reservertn為已付保留款 reserve為保留款
 			double Reservertn=0;
@@ -1163,7 +1163,7 @@ namespace Cylalor
 				autoAldvamt=PubTools.Str2Double(NewAccdata["advance"].ToString());
 			else
 			{
-				autoAldvamt=PubTools.ARound((sum_ITEM_Amt+0)  * projAldvRate / 100 , 0);
+				autoAldvamt=PubTools.ARound(sum_ITEM_Amt * projAldvRate / 100 , 0);
 
 				if (projinfo_table.Rows[0]["ALDV_Way"].ToString().Trim()=="2")
 				{
@@ -1176,13 +1176,13 @@ namespace Cylalor
 								autoAldvamt=0  ;
 							else 
 							{
-								double tmpValue3=PubTools.ARound((sum_ITEM_Amt + 0)  * projAldvRate / 100 , 0);
-								if(Total_advance+tmpValue3 >ctr_amount) autoAldvamt=ctr_amount-Total_advance  ;
-								else autoAldvamt=tmpValue3;
+								double aldvAmt=PubTools.ARound(sum_ITEM_Amt * projAldvRate / 100 , 0);
+								if(Total_advance+aldvAmt >ctr_amount) autoAldvamt=ctr_amount-Total_advance  ;
+								else autoAldvamt=aldvAmt;
 							}
 						}
 						else
-							autoAldvamt=PubTools.ARound((sum_ITEM_Amt + 0)  * projAldvRate / 100 , 0);
+							autoAldvamt=PubTools.ARound(sum_ITEM_Amt * projAldvRate / 100 , 0);
 					else
 						autoAldvamt=0;  // 起始預付為 0 
 				}
@@ -1195,14 +1195,14 @@ namespace Cylalor
 									autoAldvamt=0  ;
 								else 
 								{
-									double tmpValue3=PubTools.ARound((sum_ITEM_Amt + 0)  * projAldvRate / 100 , 0);
-									if(Total_advance+tmpValue3 >ctr_amount) autoAldvamt=ctr_amount-Total_advance  ;
-									else autoAldvamt=tmpValue3;
+									double aldvAmt=PubTools.ARound(sum_ITEM_Amt * projAldvRate / 100 , 0);
+									if(Total_advance+aldvAmt >ctr_amount) autoAldvamt=ctr_amount-Total_advance  ;
+									else autoAldvamt=aldvAmt;
 								}
 							} 
 							else
 							{
-								autoAldvamt=PubTools.ARound((sum_ITEM_Amt + 0)  * projAldvRate / 100 , 0);
+								autoAldvamt=PubTools.ARound(sum_ITEM_Amt * projAldvRate / 100 , 0);
 								if(autoAldvamt>ctr_amount) autoAldvamt=ctr_amount;
 							}
 						}
@@ -1216,9 +1216,9 @@ namespace Cylalor
 			double Acc_deduct=PubTools.Str2Double(NewAccdata["deduct"].ToString());
 			double Acc_accadd=PubTools.Str2Double(NewAccdata["accadd"].ToString());
             
-			double Total_Amt_CTR=(acc_amount+sum_ITEM_Amt+0-
+			double Total_Amt_CTR=(acc_amount+sum_ITEM_Amt-
 				autoResRate-autoAldvamt
-				+Acc_material+Acc_indexmat-Acc_deduct+Acc_accadd+Reservertn -0);
+				+Acc_material+Acc_indexmat-Acc_deduct+Acc_accadd+Reservertn);
 
 			//更新總表資料
 			ctrinsp=true;
